@@ -1,0 +1,53 @@
+using UnityEngine;
+
+/// <summary>
+/// Waits _delayTime, emits for _stayTime, then scales emission linearly to zero over _rampDownTime
+/// seconds.
+/// </summary>
+public class DelayAndRampDownController : MonoBehaviour {
+
+	[SerializeField]
+	private float _delayTime = 0f;
+	[SerializeField]
+	private float _stayTime = 1f;
+	[SerializeField]
+	private float _rampDownTime = 1f;
+
+	private ParticleEmitter _emitter = null;
+	private float _originalMinEmission = 0;
+	private float _originalMaxEmission = 0;
+
+	void Start () {
+		_emitter = particleEmitter;
+		if(_emitter == null) {
+			enabled = false;
+			return;
+		}
+
+		_originalMinEmission = _emitter.minEmission;
+		_originalMaxEmission = _emitter.maxEmission;
+		// Emission is held off until the delay elapses.
+		_emitter.emit = false;
+	}
+	
+	void Update () {
+		// エミッション開始
+		_delayTime -= Time.deltaTime;
+		if(!_emitter.emit && _delayTime < 0) {
+			_emitter.emit = true;
+		}
+		
+		// ランプダウン開始ならエミッションを下げていく
+		if(_delayTime + _stayTime < 0) {
+			_rampDownTime -= Time.deltaTime;
+			_rampDownTime = _rampDownTime < 0 ? 0 : _rampDownTime;
+			// With a ramp of 1 second the remaining time is the emission factor, e.g. 0.5s left
+			// gives half.
+			_emitter.minEmission = _originalMinEmission * _rampDownTime;
+			_emitter.maxEmission = _originalMaxEmission * _rampDownTime;
+			if(_rampDownTime == 0) {
+				enabled = false;
+			}
+		}
+	}
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// Skill effect marked with the bless category.
+/// </summary>
+public class SkillEffectBless : SkillEffectAbility
+{
+	public SkillEffectBless()
+	{
+		_kind = Category.kBless;
+	}
+}

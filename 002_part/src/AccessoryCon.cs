@@ -142,7 +142,7 @@ public class AccessoryCon
             Debug.Log("Could not find an item: " + _accessories[index].itemID);
             return null;
         }
-        return defItem.Resource;
+        return defItem.Resource as Texture;
     }
 
     public int GetOwnerID(int index)

@@ -6,6 +6,14 @@ using System.IO;
 // アプリ全体で使用するヘルパー関数を定義している
 /////////////////////////////////////////////////////////////////
 public static class AppHelper {
+	/// <summary>
+	/// Enemy._enemyType; 0 is the melee type. EnemyTurn picks the move logic by these values.
+	/// </summary>
+	public enum EnemyType
+	{
+		kRanger = 1, kMagicalAttacker = 2, kHealer = 3, kEternal = 4,
+	}
+
 	public static void Quit ()
 	{
 		Application.Quit ();

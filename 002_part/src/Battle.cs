@@ -168,7 +168,7 @@ public class Battle
 	
 	bool CheckVictory()
 	{
-		if(_winCondition.Condition == BIWinCondition.Category.kExterminate)
+		if(_winCondition.Condition == BIWinCondition.Category.kKillThemAll)
 		{
 			if(_enemies.Count == 0)
 			{
@@ -197,7 +197,7 @@ public class Battle
 	
 	bool CheckDefeat()
 	{
-		if(_loseCondition.Condition == BILoseCondition.Category.kTerminate)
+		if(_loseCondition.Condition == BILoseCondition.Category.kAnnihilation)
 		{
 			if(_players.Count == 0)
 			{

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-public delegate void OnButtonDelegate( int button );
-
 public class ConfirmBoxController : SlidingController
 {
 	private static ConfirmBoxController _instance;

@@ -7,6 +7,14 @@ public class ControlTower : MonoBehaviour
 	{
 		k480p = 0, k640p = 1, k1080p = 2,
 	}
+
+	/// <summary>
+	/// Index into Fonts and NumFonts.
+	/// </summary>
+	public enum FontSize
+	{
+		kFontS = 1, kFontSS = 2,
+	}
 	
 	/// <summary>
 	/// Indexed by ScrRes, so the order must match the enum values.

@@ -86,7 +86,7 @@ public class DSManager : ManagerBase
 	
 	private void OnApplicationQuit()
 	{
-		// Quitting saves with false as the last argument, while pausing saves with true.
+		// Quitting and pausing both save with false: the stage to resume is the one being deployed.
 		SaveLoadHelper.Save("ContinueDeploy.dat", null, false);
 
 		Cleanup();
@@ -100,7 +100,7 @@ public class DSManager : ManagerBase
 	{
 		if (bPasued)
 		{
-			SaveLoadHelper.Save("ContinueDeploy.dat", null, true);
+			SaveLoadHelper.Save("ContinueDeploy.dat", null, false);
 		}
 		else
 		{

@@ -250,8 +250,8 @@ public class EnemyTurn : UnitTurn
             counterPercentage = SkillHelper.GetCounterPercentage(p.DefSkilledChar.Skills[0].Skill, p, _turnUnit, dir);
         }
         int percentage = SkillHelper.GetPercentage(skill, _turnUnit, p, 1, false, p.SequenceValue >= num, dir);
-        int attackPoint = SkillHelper.GetAttackPoint(skill, _turnUnit, p);
-        int num2 = ((counterPercentage != 0) ? SkillHelper.GetAttackPoint(p.DefSkilledChar.Skills[0].Skill, p, _turnUnit) : 0);
+        int attackPoint = SkillHelper.GetAttackPoint(skill, _turnUnit, p, 0);
+        int num2 = ((counterPercentage != 0) ? SkillHelper.GetAttackPoint(p.DefSkilledChar.Skills[0].Skill, p, _turnUnit, 0) : 0);
         float num3 = 0f;
         if (skill.IsMassEffect)
         {
@@ -374,8 +374,8 @@ public class EnemyTurn : UnitTurn
             if (_turnUnit.DefSkilledChar.Skills[i].Skill.ConsumingMana <= _turnUnit.Mana && FindRangeSkillPos(p, _turnUnit.DefSkilledChar.Skills[i].Skill, bRange, bCheckNeighbor))
             {
                 p.AISel.skill = _turnUnit.DefSkilledChar.Skills[i].Skill;
-                int attackPoint = SkillHelper.GetAttackPoint(_turnUnit.DefSkilledChar.Skills[i].Skill, _turnUnit, p);
-                int percentage = SkillHelper.GetPercentage(_turnUnit.DefSkilledChar.Skills[i].Skill, _turnUnit, p, 2);
+                int attackPoint = SkillHelper.GetAttackPoint(_turnUnit.DefSkilledChar.Skills[i].Skill, _turnUnit, p, 0);
+                int percentage = SkillHelper.GetPercentage(_turnUnit.DefSkilledChar.Skills[i].Skill, _turnUnit, p, 2, false, false);
                 int num = (_turnUnit.DefSkilledChar.Skills[i].Skill.IsMassEffect ? CountPlayersInRange(p, _turnUnit.DefSkilledChar.Skills[i].Skill) : 1);
                 p.AISel.value = (float)(attackPoint * percentage) * 0.01f * (float)num;
                 break;
@@ -432,8 +432,8 @@ public class EnemyTurn : UnitTurn
                     }
                 }
                 p.AISel.skill = _turnUnit.DefSkilledChar.Skills[i].Skill;
-                int attackPoint = SkillHelper.GetAttackPoint(_turnUnit.DefSkilledChar.Skills[i].Skill, _turnUnit, p);
-                int percentage = SkillHelper.GetPercentage(_turnUnit.DefSkilledChar.Skills[i].Skill, _turnUnit, p, 2);
+                int attackPoint = SkillHelper.GetAttackPoint(_turnUnit.DefSkilledChar.Skills[i].Skill, _turnUnit, p, 0);
+                int percentage = SkillHelper.GetPercentage(_turnUnit.DefSkilledChar.Skills[i].Skill, _turnUnit, p, 2, false, false);
                 p.AISel.value = (float)(attackPoint * percentage) * 0.01f * (float)num;
                 break;
             }
@@ -509,8 +509,8 @@ public class EnemyTurn : UnitTurn
                     }
                 }
                 p.AISel.skill = _turnUnit.DefSkilledChar.Skills[i].Skill;
-                int attackPoint = SkillHelper.GetAttackPoint(_turnUnit.DefSkilledChar.Skills[i].Skill, _turnUnit, p);
-                int percentage = SkillHelper.GetPercentage(_turnUnit.DefSkilledChar.Skills[i].Skill, _turnUnit, p, 2);
+                int attackPoint = SkillHelper.GetAttackPoint(_turnUnit.DefSkilledChar.Skills[i].Skill, _turnUnit, p, 0);
+                int percentage = SkillHelper.GetPercentage(_turnUnit.DefSkilledChar.Skills[i].Skill, _turnUnit, p, 2, false, false);
                 p.AISel.value = (float)(attackPoint * percentage) * 0.01f * (float)num;
                 break;
             }
@@ -554,7 +554,7 @@ public class EnemyTurn : UnitTurn
             // qualify, and ties keep the earliest slot.
             if (defSkillRef.Skill.ConsumingMana <= _turnUnit.Mana && SkillHelper.IsPureAttackable(defSkillRef.Skill))
             {
-                int attackPoint = SkillHelper.GetAttackPoint(defSkillRef.Skill, _turnUnit, unit);
+                int attackPoint = SkillHelper.GetAttackPoint(defSkillRef.Skill, _turnUnit, unit, 0);
                 if (attackPoint > num)
                 {
                     result = defSkillRef.Skill;
@@ -569,7 +569,7 @@ public class EnemyTurn : UnitTurn
     {
         // Reach must be computed before any IsMovable check below. A guard then narrows it with
         // FindRangeReach around its ward, and bRange makes IsMovable require both.
-        FindAllReaches(bTempRange: false);
+        FindAllReaches(false);
         bool bRange = false;
         Enemy enemy = null;
         if (me.AI.AI == EnemyAI.Category.kRange)
@@ -680,7 +680,7 @@ public class EnemyTurn : UnitTurn
             if (!IsCurrentPos(player.AISel.pos.x, player.AISel.pos.y))
             {
                 _field.FindPath(_turnUnit.PosX, _turnUnit.PosY, player.AISel.pos.x, player.AISel.pos.y);
-                ChangePosition(_turnUnit.PosX, _turnUnit.PosY, player.AISel.pos.x, player.AISel.pos.y);
+                ChangePosition(_turnUnit.PosX, _turnUnit.PosY, player.AISel.pos.x, player.AISel.pos.y, false);
                 return true;
             }
         }
@@ -689,7 +689,7 @@ public class EnemyTurn : UnitTurn
 
     private bool MoveRange(Enemy me)
     {
-        FindAllReaches(bTempRange: false);
+        FindAllReaches(false);
         bool bRange = false;
         if (me.AI.AI == EnemyAI.Category.kRange)
         {
@@ -750,7 +750,7 @@ public class EnemyTurn : UnitTurn
             if (!IsCurrentPos(player.AISel.pos.x, player.AISel.pos.y))
             {
                 _field.FindPath(_turnUnit.PosX, _turnUnit.PosY, player.AISel.pos.x, player.AISel.pos.y);
-                ChangePosition(_turnUnit.PosX, _turnUnit.PosY, player.AISel.pos.x, player.AISel.pos.y);
+                ChangePosition(_turnUnit.PosX, _turnUnit.PosY, player.AISel.pos.x, player.AISel.pos.y, false);
                 return true;
             }
         }
@@ -759,7 +759,7 @@ public class EnemyTurn : UnitTurn
 
     private bool MoveWizard(Enemy me)
     {
-        FindAllReaches(bTempRange: false);
+        FindAllReaches(false);
         bool bRange = false;
         if (me.AI.AI == EnemyAI.Category.kRange)
         {
@@ -839,7 +839,7 @@ public class EnemyTurn : UnitTurn
             if (!IsCurrentPos(player.AISel.pos.x, player.AISel.pos.y))
             {
                 _field.FindPath(_turnUnit.PosX, _turnUnit.PosY, player.AISel.pos.x, player.AISel.pos.y);
-                ChangePosition(_turnUnit.PosX, _turnUnit.PosY, player.AISel.pos.x, player.AISel.pos.y);
+                ChangePosition(_turnUnit.PosX, _turnUnit.PosY, player.AISel.pos.x, player.AISel.pos.y, false);
                 return true;
             }
         }
@@ -848,7 +848,7 @@ public class EnemyTurn : UnitTurn
 
     private bool MoveHealer(Enemy me)
     {
-        FindAllReaches(bTempRange: false);
+        FindAllReaches(false);
         bool bRange = false;
         if (me.AI.AI == EnemyAI.Category.kRange)
         {
@@ -930,7 +930,7 @@ public class EnemyTurn : UnitTurn
             if (!IsCurrentPos(enemy2.AISel.pos.x, enemy2.AISel.pos.y))
             {
                 _field.FindPath(_turnUnit.PosX, _turnUnit.PosY, enemy2.AISel.pos.x, enemy2.AISel.pos.y);
-                ChangePosition(_turnUnit.PosX, _turnUnit.PosY, enemy2.AISel.pos.x, enemy2.AISel.pos.y);
+                ChangePosition(_turnUnit.PosX, _turnUnit.PosY, enemy2.AISel.pos.x, enemy2.AISel.pos.y, false);
                 return true;
             }
         }
@@ -939,7 +939,7 @@ public class EnemyTurn : UnitTurn
 
     private bool MoveBoss(Enemy me)
     {
-        FindAllReaches(bTempRange: false);
+        FindAllReaches(false);
         bool bRange = false;
         if (me.AI.AI == EnemyAI.Category.kRange)
         {
@@ -1001,7 +1001,7 @@ public class EnemyTurn : UnitTurn
             if (!IsCurrentPos(player.AISel.pos.x, player.AISel.pos.y))
             {
                 _field.FindPath(_turnUnit.PosX, _turnUnit.PosY, player.AISel.pos.x, player.AISel.pos.y);
-                ChangePosition(_turnUnit.PosX, _turnUnit.PosY, player.AISel.pos.x, player.AISel.pos.y);
+                ChangePosition(_turnUnit.PosX, _turnUnit.PosY, player.AISel.pos.x, player.AISel.pos.y, false);
                 return true;
             }
         }
@@ -1197,7 +1197,7 @@ public class EnemyTurn : UnitTurn
             }
         }
         _field.FindPath(_turnUnit.PosX, _turnUnit.PosY, pos.x, pos.y);
-        ChangePosition(_turnUnit.PosX, _turnUnit.PosY, pos.x, pos.y);
+        ChangePosition(_turnUnit.PosX, _turnUnit.PosY, pos.x, pos.y, false);
         CameraController.Instance.TargetTransform = _turnUnit.ArmedVehicleController.Transform;
         OnUpdateInternal = OnUpdateMove;
     }
@@ -1225,7 +1225,7 @@ public class EnemyTurn : UnitTurn
                 dir = DirDefs.CharDir.kSouth;
             }
             _turnUnit.ArmedVehicleController.ChangeDir(dir);
-            _turnUnit.ArmedVehicleController.SetTargetPos(new Vector3((float)currentTargetPos.x + 0.5f, 0f, (float)currentTargetPos.y + 0.5f), bStop: true);
+            _turnUnit.ArmedVehicleController.SetTargetPos(new Vector3((float)currentTargetPos.x + 0.5f, 0f, (float)currentTargetPos.y + 0.5f), true, 0f);
             _turnUnit.ArmedVehicleController.AniController.SetAnimation("Run");
             return;
         }
@@ -1279,12 +1279,12 @@ public class EnemyTurn : UnitTurn
         BattleInfoController.Instance.SetSkill(_selectedSkill);
         if (flag)
         {
-            SetFieldButton(bDetail: true, bNextInput: false, bItem: false, bCancel: false);
+            SetFieldButton(true, false, false, false);
         }
         else
         {
             BattleInfoController.Instance.SetAutoDisappear();
-            SetFieldButton(bDetail: false, bNextInput: false, bItem: false, bCancel: false);
+            SetFieldButton(false, false, false, false);
         }
         OnUpdateInternal = OnUpdateConfirmSkill;
     }
@@ -1308,7 +1308,7 @@ public class EnemyTurn : UnitTurn
         // and the final counter flag still requires _bEnableCounter.
         if (_selectedFieldButtonIndex == 1)
         {
-            SetFieldButton(bDetail: false, bNextInput: false, bItem: false, bCancel: false);
+            SetFieldButton(false, false, false, false);
             CounterEvadeController.Instance.Show(false, 0, 0, null);
             BattleInfoController.Instance.Show(false, null, null, 0, false, false);
             if (!_bCounter)

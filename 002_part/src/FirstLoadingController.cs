@@ -11,7 +11,7 @@ public class FirstLoadingController : MonoBehaviour
 	// Use this for initialization
 	void Start () 
 	{
-		// Index 0 is kept for 720p, 1 for 640p and 2 for 1080p; any other resolution leaves all
+		// Index 0 is kept for 480p, 1 for 640p and 2 for 1080p; any other resolution leaves all
 		// three active.
 		if (ControlTower.Instance.ScrResolution == ControlTower.ScrRes.k1080p)
 		{
@@ -23,7 +23,7 @@ public class FirstLoadingController : MonoBehaviour
 			_loadings[0].SetActive(false);
 			_loadings[2].SetActive(false);
 		}
-		else if (ControlTower.Instance.ScrResolution == ControlTower.ScrRes.k720p)
+		else if (ControlTower.Instance.ScrResolution == ControlTower.ScrRes.k480p)
 		{
 			_loadings[1].SetActive(false);
 			_loadings[2].SetActive(false);

@@ -1,11 +1,6 @@
 using UnityEngine;
 
 /// <summary>
-/// Callback raised with the control that was selected.
-/// </summary>
-public delegate void OnSelectedDelegate(object sender);
-
-/// <summary>
 /// Row of mutually exclusive options; touches choose a segment, and the disabled overlay blocks
 /// input.
 /// </summary>

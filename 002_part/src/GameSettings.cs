@@ -2,6 +2,14 @@ using UnityEngine;
 
 public static class GameSettings
 {
+	/// <summary>
+	/// ObstacleShader 0 keeps the obstacles' alpha material; any other value ignores depth.
+	/// </summary>
+	public enum eObstacleShader
+	{
+		TRANSPARENCY = 0,
+	}
+
 	public static bool IsPlayingBGM;
 	public static bool IsPlayingSound;
 	public static int FPS;

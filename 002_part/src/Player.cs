@@ -31,7 +31,7 @@ public class Player : UnitInfo {
 			// Slots are cleared first so the new weapon is not registered next to an old one.
 			_controller.UnitSlotRegistry.ClearWeaponSlotRegistries();
  
-			if ((_mainWeapon = Instantiate(_itemWeapon.Resource) as GameObject) == null) {
+			if ((_mainWeapon = Object.Instantiate(_itemWeapon.Resource) as GameObject) == null) {
 				Debug.Log("Failed: _mainWeapon = Instantiate(_itemWeapon.Resource) as GameObject");
 				return false;
 			}
@@ -39,7 +39,7 @@ public class Player : UnitInfo {
 			_controller.UnitSlotRegistry.RegisterWeapon(_mainWeapon.transform);
 
 			if (_itemWeapon.SubResource != null) {
-				if ((_subWeapon = Instantiate(_itemWeapon.SubResource) as GameObject) == null) {
+				if ((_subWeapon = Object.Instantiate(_itemWeapon.SubResource) as GameObject) == null) {
 					Debug.Log("Failed: _subWeapon = Instantiate(_itemWeapon.SubResource) as GameObject");
 					return false;
 				}
@@ -83,7 +83,7 @@ public class Player : UnitInfo {
 	public void OnDie() {
 		DestroyWeaponGameObject();
 
-		DestroyImmediate(_gameObject);
+		Object.DestroyImmediate(_gameObject);
 	}
 
 	public override int GetAbilityFixer(int index) {
@@ -211,12 +211,12 @@ public class Player : UnitInfo {
 
 	public void DestroyWeaponGameObject() {
 		if (_mainWeapon != null) {
-			DestroyImmediate(_mainWeapon);
+			Object.DestroyImmediate(_mainWeapon);
 			_mainWeapon = null;
 		}
 
 		if (_subWeapon != null) {
-			DestroyImmediate(_subWeapon);
+			Object.DestroyImmediate(_subWeapon);
 			_subWeapon = null;
 		}
 

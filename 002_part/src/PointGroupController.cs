@@ -6,6 +6,14 @@ using UnityEngine;
 /// </summary>
 public class PointGroupController : MonoBehaviour
 {
+	/// <summary>
+	/// Index into _materials: 0 heal and 1 damage are passed as literals.
+	/// </summary>
+	public enum PointKind
+	{
+		kPoison = 2,
+	}
+
 	private static PointGroupController _instance;
 	
 	[SerializeField]

@@ -1,0 +1,133 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// The store (StoreUIController) with the billing stand-in. The "Shop" prefabs aren't written, so
+// the panels are built here with each wired field on a child object.
+[Collection("Engine")]
+public class StoreTests
+{
+	const string LevelFit = "com.sardonyx.level_fit_en";
+	const string OpenScenario = "com.sardonyx.open_scenario_en";
+	const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+
+	[Fact]
+	public void AsItStartsBillingListsProductsUnpaidAndAPurchaseFails()
+	{
+		TestEnv.Fresh();
+		GoogleIAB.ResetForTest();
+		StoreUIController store = OpenStore();
+
+		StoreItemBoxController[] boxes = store.GetComponentsInChildren<StoreItemBoxController>();
+		Assert.Equal(new[] { LevelFit, OpenScenario }, Array.ConvertAll(boxes, b => b.ProductIdentifier));
+		Tap();
+
+		Assert.True(StoreMsgBoxController.Instance.IsPresent);
+		Assert.Equal(0, PlayerPrefs.GetInt(LevelFit, 0));
+		Assert.Equal(0, PlayerPrefs.GetInt(OpenScenario, 0));
+	}
+
+	[Fact]
+	public void APurchaseTheTestAllowsIsRecordedUnderItsIdAndOwnedOnesListAsPaid()
+	{
+		TestEnv.Fresh();
+		GoogleIAB.ResetForTest();
+		GoogleIAB.SetPurchasableForTest(LevelFit);
+		StoreUIController store = OpenStore();
+		Tap();
+
+		Assert.Equal(1, PlayerPrefs.GetInt(LevelFit, 0));
+		Assert.Equal(0, PlayerPrefs.GetInt(OpenScenario, 0));
+
+		// A new install (no PlayerPrefs) with the same account: the owned product lists as paid.
+		UnityEngine.Object.DestroyImmediate(store.gameObject);
+		TestEnv.Fresh();
+		OpenStore();
+		Assert.Equal(1, PlayerPrefs.GetInt(LevelFit, 0));
+		Assert.Equal(0, PlayerPrefs.GetInt(OpenScenario, 0));
+	}
+
+	// Builds the boot fonts, the message box and the store, starts billing as the title does,
+	// then opens the store and lets billing answer.
+	static StoreUIController OpenStore()
+	{
+		TouchController.Instance.OnStart();
+		TouchController.Instance.IsLocked = false;
+		GameObject boot = new GameObject("ControlTower");
+		boot.SetActive(false);
+		ControlTower tower = boot.AddComponent<ControlTower>();
+		typeof(ControlTower).GetField("_instance", Fields).SetValue(null, tower);
+		typeof(ControlTower).GetField("_fonts", Fields).SetValue(tower, new Font[4]);
+
+		GameObject msg = new GameObject("ShopMessageBox");
+		msg.SetActive(false);
+		Wire(msg.AddComponent<StoreMsgBoxController>());
+		msg.SetActive(true);
+
+		// The item box prefab, kept under an inactive holder as a prefab asset is.
+		GameObject holder = new GameObject("Prefabs");
+		holder.SetActive(false);
+		GameObject item = new GameObject("ItemBox");
+		item.transform.parent = holder.transform;
+		Wire(item.AddComponent<StoreItemBoxController>());
+		foreach (GUITexture texture in item.GetComponentsInChildren<GUITexture>())
+			texture.pixelInset = new Rect(0, 0, 100, 40);
+
+		GameObject shop = new GameObject("Shop");
+		shop.SetActive(false);
+		StoreUIController store = shop.AddComponent<StoreUIController>();
+		Wire(store);
+		typeof(StoreUIController).GetField("_itemBoxPrefab", Fields).SetValue(store, item);
+		shop.SetActive(true);
+
+		GoogleIAB.init("key");
+		StandIn.Frame();
+		StandIn.Frame();
+		store.Show(true);
+		StandIn.Frame();
+		return store;
+	}
+
+	// A tap on the first item's buy button, then a frame for billing's answer.
+	static void Tap()
+	{
+		foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Ended })
+		{
+			StandIn.SetTouches(new Touch(0, new Vector2(10, 10), phase));
+			TouchController.Instance.OnUpdate();
+			StandIn.Frame();
+		}
+		StandIn.SetTouches();
+		TouchController.Instance.OnUpdate();
+		StandIn.Frame();
+	}
+
+	// Puts each serialized component field that is still empty on a new child object.
+	static void Wire(Component owner)
+	{
+		for (Type t = owner.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+			foreach (FieldInfo f in t.GetFields(Fields & ~BindingFlags.Static))
+			{
+				if (!f.IsPublic && !f.IsDefined(typeof(SerializeField)))
+					continue;
+				if (f.FieldType == typeof(Texture[]))
+					f.SetValue(owner, new Texture[3]);
+				if (!typeof(Component).IsAssignableFrom(f.FieldType) || f.GetValue(owner) != null)
+					continue;
+				GameObject go = new GameObject(f.Name);
+				go.transform.parent = owner.transform;
+				if (f.FieldType == typeof(Transform))
+				{
+					f.SetValue(owner, go.transform);
+					continue;
+				}
+				if (typeof(MonoBehaviour).IsAssignableFrom(f.FieldType))
+					go.AddComponent<GUIText>();
+				Component part = go.AddComponent(f.FieldType);
+				f.SetValue(owner, part);
+				if (part is MonoBehaviour)
+					Wire(part);
+			}
+	}
+}

@@ -17,11 +17,6 @@ public class SkillScreenplaySkillTargetParticle : SkillScreenplay
 	{
 	}
 
-	public GameObject ParticlePrefab
-	{
-		get { return _particlePrefab; }
-	}
-
 	public override bool Load(TextReader reader)
 	{
 		if (!base.Load(reader))

@@ -19,11 +19,6 @@ public class SkillScreenplayTargetParticle : SkillScreenplay
 	{
 	}
 
-	public GameObject ParticlePrefab
-	{
-		get { return _particlePrefab; }
-	}
-
 	public bool DoesUseWeaponSlot
 	{
 		get { return _bUseWeaponSlot; }

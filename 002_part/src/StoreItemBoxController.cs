@@ -7,7 +7,8 @@ public delegate void OnItemBoxButtonDelegate(string productIdentifier);
 /// is hit-tested through that camera. A paid product can't be bought again, and its id is kept in
 /// PlayerPrefs as the key the purchase gates read.
 /// </summary>
-public class StoreItemBoxController : MonoBehaviour {
+public class StoreItemBoxController : MonoBehaviour
+{
 	[SerializeField] private GUIText _title = null;
 	[SerializeField] private GUIText _price = null;
 	[SerializeField] private GUIText _description = null;
@@ -18,34 +19,42 @@ public class StoreItemBoxController : MonoBehaviour {
 	private bool _bPaid = false;
 	private OnItemBoxButtonDelegate OnItemBoxButton = null;
 
-	public string ProductIdentifier {
+	public string ProductIdentifier
+	{
 		get { return _productIdentifier; }
 	}
 
-	public OnItemBoxButtonDelegate OnItemBoxButtonCallback {
+	public OnItemBoxButtonDelegate OnItemBoxButtonCallback
+	{
 		set { OnItemBoxButton = value; }
 	}
 
-	void Awake() {
+	void Awake()
+	{
 		_buy.OnSelectedCallback = OnBuyButton;
 	}
 
-	void Start() {
+	void Start()
+	{
 		_title.font			= ControlTower.Instance.Fonts[(int)Common.FontKind.kStandardFont];
 		_price.font			= ControlTower.Instance.Fonts[(int)Common.FontKind.kStandardFont];
 		_description.font	= ControlTower.Instance.Fonts[(int)Common.FontKind.kStandardFont];
 	}
 
-	public void Set(Camera itemCam, GoogleSkuInfo sku, bool bPaid) {
+	public void Set(Camera itemCam, GoogleSkuInfo sku, bool bPaid)
+	{
 		_productIdentifier	= sku.productId;
 		_title.text			= sku.title;
 		_price.text			= sku.price;
 		_description.text	= sku.description;
 		_buy.Camera			= itemCam;
 
-		if (bPaid) {
+		if (bPaid)
+		{
 			ChangeToPaid();
-		} else {
+		}
+		else
+		{
 			_bPaid			= false;
 			_paid.enabled	= false;
 			_buy.IsHidden	= false;
@@ -55,11 +64,13 @@ public class StoreItemBoxController : MonoBehaviour {
 	/// <summary>
 	/// A paid item stays disabled.
 	/// </summary>
-	public void Enable(bool bEnabled) {
+	public void Enable(bool bEnabled)
+	{
 		_buy.IsDisabled = !bEnabled || _bPaid;
 	}
 
-	public void ChangeToPaid() {
+	public void ChangeToPaid()
+	{
 		_bPaid			= true;
 		_buy.IsDisabled	= true;
 		_buy.IsHidden	= true;
@@ -69,8 +80,10 @@ public class StoreItemBoxController : MonoBehaviour {
 		PlayerPrefs.SetInt(_productIdentifier, 1);
 	}
 
-	void OnBuyButton(object sender) {
-		if (!_bPaid && OnItemBoxButton != null) {
+	void OnBuyButton(object sender)
+	{
+		if (!_bPaid && OnItemBoxButton != null)
+		{
 			OnItemBoxButton(_productIdentifier);
 		}
 	}

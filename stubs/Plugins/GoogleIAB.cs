@@ -1,6 +1,7 @@
 // Stand-in for the outside Google Play billing plugin: the calls into the billing service.
-// There is no store here, so nothing is ever paid: every product lists as not owned and every
-// purchase fails, unless a test's own call (SetPurchasableForTest) made that product purchasable.
+// There is no store here, so nothing is paid: products list as not owned and a purchase fails,
+// unless a test's own call (SetPurchasableForTest) made that product purchasable; once bought
+// there, it lists as owned until ResetForTest.
 // Answers come back a frame later through GoogleIABManager, as the service's callbacks would.
 using System.Collections.Generic;
 

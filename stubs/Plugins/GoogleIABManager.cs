@@ -6,6 +6,9 @@ using UnityEngine;
 
 public class GoogleIABManager : MonoBehaviour
 {
+	// The not-supported, failed-query, awaiting-verification and consume events are never raised
+	// here: the stand-in has no such case.
+#pragma warning disable 0414
 	public static event Action billingSupportedEvent;
 	public static event Action<string> billingNotSupportedEvent;
 	public static event Action<List<GooglePurchase>, List<GoogleSkuInfo>> queryInventorySucceededEvent;
@@ -15,6 +18,7 @@ public class GoogleIABManager : MonoBehaviour
 	public static event Action<string> purchaseFailedEvent;
 	public static event Action<GooglePurchase> consumePurchaseSucceededEvent;
 	public static event Action<string> consumePurchaseFailedEvent;
+#pragma warning restore 0414
 
 	static readonly List<Action> _pending = new List<Action>();
 	static GoogleIABManager _instance;

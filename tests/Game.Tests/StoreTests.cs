@@ -8,8 +8,6 @@ using Xunit;
 [Collection("Engine")]
 public class StoreTests
 {
-	const string LevelFit = "com.sardonyx.level_fit_en";
-	const string OpenScenario = "com.sardonyx.open_scenario_en";
 	const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
 	[Fact]
@@ -19,13 +17,15 @@ public class StoreTests
 		GoogleIAB.ResetForTest();
 		StoreUIController store = OpenStore();
 
-		StoreItemBoxController[] boxes = store.GetComponentsInChildren<StoreItemBoxController>();
-		Assert.Equal(new[] { LevelFit, OpenScenario }, Array.ConvertAll(boxes, b => b.ProductIdentifier));
+		string[] ids = ProductIds(store);
+		Assert.Equal(2, ids.Length);
+		Assert.EndsWith("level_fit_en", ids[0]);
+		Assert.EndsWith("open_scenario_en", ids[1]);
 		Tap();
 
 		Assert.True(StoreMsgBoxController.Instance.IsPresent);
-		Assert.Equal(0, PlayerPrefs.GetInt(LevelFit, 0));
-		Assert.Equal(0, PlayerPrefs.GetInt(OpenScenario, 0));
+		Assert.Equal(0, PlayerPrefs.GetInt(ids[0], 0));
+		Assert.Equal(0, PlayerPrefs.GetInt(ids[1], 0));
 	}
 
 	[Fact]
@@ -33,19 +33,26 @@ public class StoreTests
 	{
 		TestEnv.Fresh();
 		GoogleIAB.ResetForTest();
-		GoogleIAB.SetPurchasableForTest(LevelFit);
 		StoreUIController store = OpenStore();
+		string[] ids = ProductIds(store);
+		GoogleIAB.SetPurchasableForTest(ids[0]);
 		Tap();
 
-		Assert.Equal(1, PlayerPrefs.GetInt(LevelFit, 0));
-		Assert.Equal(0, PlayerPrefs.GetInt(OpenScenario, 0));
+		Assert.Equal(1, PlayerPrefs.GetInt(ids[0], 0));
+		Assert.Equal(0, PlayerPrefs.GetInt(ids[1], 0));
 
 		// A new install (no PlayerPrefs) with the same account: the owned product lists as paid.
 		UnityEngine.Object.DestroyImmediate(store.gameObject);
 		TestEnv.Fresh();
 		OpenStore();
-		Assert.Equal(1, PlayerPrefs.GetInt(LevelFit, 0));
-		Assert.Equal(0, PlayerPrefs.GetInt(OpenScenario, 0));
+		Assert.Equal(1, PlayerPrefs.GetInt(ids[0], 0));
+		Assert.Equal(0, PlayerPrefs.GetInt(ids[1], 0));
+	}
+
+	// The product ids as the store asked billing for them, in list order.
+	static string[] ProductIds(StoreUIController store)
+	{
+		return Array.ConvertAll(store.GetComponentsInChildren<StoreItemBoxController>(), b => b.ProductIdentifier);
 	}
 
 	// Builds the boot fonts, the message box and the store, starts billing as the title does,

@@ -8,19 +8,9 @@ using Xunit;
 [Collection("Engine")]
 public class BattleTests
 {
-	// The map objects as the scene holds them: the terrain with its mesh parts, and the sides.
 	static MapController LoadMap(string mapPath)
 	{
-		GameObject map = new GameObject("Map");
-		map.AddComponent<MeshFilter>();
-		map.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
-		map.AddComponent<MeshCollider>();
-		map.AddComponent<MapController>();
-		GameObject side = new GameObject("MapSide");
-		side.AddComponent<MeshFilter>();
-		side.AddComponent<MeshRenderer>();
-		side.AddComponent<MapSideController>();
-		StandIn.Frame();
+		TestEnv.Map();
 		Assert.True(MapController.Instance.LoadMap(mapPath));
 		return MapController.Instance;
 	}

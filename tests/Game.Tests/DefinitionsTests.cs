@@ -10,11 +10,7 @@ public class DefinitionsTests
 	// The boot object as the start builds it: DefItem reads ControlTower's resolution for accessories.
 	static void Boot()
 	{
-		GameObject boot = new GameObject("ControlTower");
-		FontCon fontCon = boot.AddComponent<FontCon>();
-		foreach (string field in new[] { "_1080p", "_640p", "_480p", "_1080pNum", "_640pNum", "_480pNum" })
-			typeof(FontCon).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(fontCon, new Font[4]);
-		boot.AddComponent<ControlTower>();
+		TestEnv.Boot();
 		Assert.True(AppHelper.CheckAllContainers());
 	}
 

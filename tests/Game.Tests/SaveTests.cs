@@ -25,12 +25,7 @@ public class SaveTests
 		string data = TestEnv.Fresh();
 		Application.LoadLevel(level);
 		StandIn.Frame();
-		// The boot object as the player makes it: the item table reads its resolution.
-		GameObject boot = new GameObject("ControlTower");
-		FontCon fonts = boot.AddComponent<FontCon>();
-		Wire(fonts, "_480p", new Font[4]);
-		Wire(fonts, "_480pNum", new Font[3]);
-		boot.AddComponent<ControlTower>();
+		TestEnv.Boot();
 		Assert.True(AppHelper.CheckAllContainers());
 		Players.Instance.Clear();
 		AccessoryCon.Instance.Clear();

@@ -14,23 +14,11 @@ public class SceneTests
 	// What the CutScene scene holds besides its manager: the boot object, fader, camera, sound and map.
 	static void CutSceneScene()
 	{
-		GameObject boot = new GameObject("ControlTower");
-		FontCon fonts = boot.AddComponent<FontCon>();
-		Set(fonts, "_480p", new Font[4]);
-		Set(fonts, "_480pNum", new Font[3]);
-		boot.AddComponent<ControlTower>().enabled = false;
+		TestEnv.Boot();
 		new GameObject("FIO").AddComponent<FIOController>();
 		new GameObject("Camera").AddComponent<CameraController>();
 		new GameObject("Sound").AddComponent<SoundCon>();
-		GameObject map = new GameObject("Map");
-		map.AddComponent<MeshFilter>();
-		map.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
-		map.AddComponent<MeshCollider>();
-		map.AddComponent<MapController>();
-		GameObject side = new GameObject("MapSide");
-		side.AddComponent<MeshFilter>();
-		side.AddComponent<MapSideController>();
-		StandIn.Frame();
+		TestEnv.Map();
 	}
 
 	static bool Run(CutScenes cutScenes, int maxFrames)

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -20,6 +21,33 @@ public static class TestEnv
 		Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", Path.Combine(Root, "Assets", "Resources"));
 		StandIn.Reset();
 		return data;
+	}
+
+	/// <summary>The boot object as the start makes it (FontCon, then ControlTower), its boot steps off: the tables read its resolution.</summary>
+	public static ControlTower Boot()
+	{
+		GameObject boot = new GameObject("ControlTower");
+		FontCon fonts = boot.AddComponent<FontCon>();
+		foreach (string field in new[] { "_480p", "_480pNum" })
+			typeof(FontCon).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(fonts, new Font[4]);
+		ControlTower tower = boot.AddComponent<ControlTower>();
+		tower.enabled = false;
+		return tower;
+	}
+
+	/// <summary>The map objects as a scene holds them: the terrain with its mesh parts, and its sides.</summary>
+	public static void Map()
+	{
+		GameObject map = new GameObject("Map");
+		map.AddComponent<MeshFilter>();
+		map.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
+		map.AddComponent<MeshCollider>();
+		map.AddComponent<MapController>();
+		GameObject side = new GameObject("MapSide");
+		side.AddComponent<MeshFilter>();
+		side.AddComponent<MeshRenderer>();
+		side.AddComponent<MapSideController>();
+		StandIn.Frame();
 	}
 
 	static string FindRoot()

@@ -14,9 +14,13 @@ namespace UnityEngine
 
 	public static class Resources
 	{
+		// Assets a test host registers in place of the engine's prefabs (StandIn.AddAsset).
+		internal static readonly Dictionary<string, Object> _assets = new Dictionary<string, Object>();
+
 		// <root>/<path>.txt gives a TextAsset; an empty <root>/<path>.prefab gives a prefab GameObject; else null.
 		public static Object Load(string path)
 		{
+			if (_assets.TryGetValue(path, out Object asset)) return asset;
 			string root = Root();
 			if (root == null) return null;
 			string file = Path.Combine(root, path);

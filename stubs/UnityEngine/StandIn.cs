@@ -48,7 +48,11 @@ namespace UnityEngine
 			HasQuit = false;
 			Application._loadedLevelName = "";
 			PlayerPrefs._values = null;
+			Resources._assets.Clear();
 		}
+
+		// For tests: Resources.Load(path) returns this asset, such as a prefab built in code, before it looks at files.
+		public static void AddAsset(string path, Object asset) { Resources._assets[path] = asset; }
 
 		public static void Frame()
 		{

@@ -69,7 +69,7 @@ public class StoreTests
 
 		GameObject msg = new GameObject("ShopMessageBox");
 		msg.SetActive(false);
-		Wire(msg.AddComponent<StoreMsgBoxController>());
+		TestEnv.Wire(msg.AddComponent<StoreMsgBoxController>());
 		msg.SetActive(true);
 
 		// The item box prefab, kept under an inactive holder as a prefab asset is.
@@ -77,14 +77,14 @@ public class StoreTests
 		holder.SetActive(false);
 		GameObject item = new GameObject("ItemBox");
 		item.transform.parent = holder.transform;
-		Wire(item.AddComponent<StoreItemBoxController>());
+		TestEnv.Wire(item.AddComponent<StoreItemBoxController>());
 		foreach (GUITexture texture in item.GetComponentsInChildren<GUITexture>())
 			texture.pixelInset = new Rect(0, 0, 100, 40);
 
 		GameObject shop = new GameObject("Shop");
 		shop.SetActive(false);
 		StoreUIController store = shop.AddComponent<StoreUIController>();
-		Wire(store);
+		TestEnv.Wire(store);
 		typeof(StoreUIController).GetField("_itemBoxPrefab", Fields).SetValue(store, item);
 		shop.SetActive(true);
 
@@ -108,33 +108,5 @@ public class StoreTests
 		StandIn.SetTouches();
 		TouchController.Instance.OnUpdate();
 		StandIn.Frame();
-	}
-
-	// Puts each serialized component field that is still empty on a new child object.
-	static void Wire(Component owner)
-	{
-		for (Type t = owner.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-			foreach (FieldInfo f in t.GetFields(Fields & ~BindingFlags.Static))
-			{
-				if (!f.IsPublic && !f.IsDefined(typeof(SerializeField)))
-					continue;
-				if (f.FieldType == typeof(Texture[]))
-					f.SetValue(owner, new Texture[3]);
-				if (!typeof(Component).IsAssignableFrom(f.FieldType) || f.GetValue(owner) != null)
-					continue;
-				GameObject go = new GameObject(f.Name);
-				go.transform.parent = owner.transform;
-				if (f.FieldType == typeof(Transform))
-				{
-					f.SetValue(owner, go.transform);
-					continue;
-				}
-				if (typeof(MonoBehaviour).IsAssignableFrom(f.FieldType))
-					go.AddComponent<GUIText>();
-				Component part = go.AddComponent(f.FieldType);
-				f.SetValue(owner, part);
-				if (part is MonoBehaviour)
-					Wire(part);
-			}
 	}
 }

@@ -50,6 +50,49 @@ public static class TestEnv
 		StandIn.Frame();
 	}
 
+	// Puts each serialized object field that is still empty on a new child object; an array gets 4.
+	public static void Wire(Component owner)
+	{
+		for (Type t = owner.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (!f.IsPublic && !f.IsDefined(typeof(SerializeField)) || f.GetValue(owner) != null)
+					continue;
+				if (!f.FieldType.IsArray)
+				{
+					f.SetValue(owner, Part(owner, f.Name, f.FieldType));
+					continue;
+				}
+				Array items = Array.CreateInstance(f.FieldType.GetElementType(), 4);
+				for (int i = 0; i < items.Length; i++)
+					items.SetValue(Part(owner, f.Name, f.FieldType.GetElementType()), i);
+				f.SetValue(owner, items);
+			}
+	}
+
+	// A child object for a wired field of this type (a GUIText under each behaviour), "" for a string, a blank texture, else null.
+	static object Part(Component owner, string name, Type type)
+	{
+		if (type == typeof(string))
+			return "";
+		if (type == typeof(Texture))
+			return new Texture2D(2, 2, TextureFormat.ARGB32, false);
+		if (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type))
+			return null;
+		GameObject go = new GameObject(name);
+		go.transform.parent = owner.transform;
+		if (type == typeof(GameObject) || type == typeof(Transform))
+			return type == typeof(Transform) ? go.transform : go;
+		if (typeof(MonoBehaviour).IsAssignableFrom(type))
+			go.AddComponent<GUIText>();
+		if (type == typeof(ClipperCamController))
+			go.AddComponent<Camera>();
+		Component part = go.AddComponent(type);
+		if (part is MonoBehaviour)
+			Wire(part);
+		return part;
+	}
+
 	static string FindRoot()
 	{
 		string dir = AppContext.BaseDirectory;

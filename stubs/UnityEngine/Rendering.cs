@@ -360,19 +360,21 @@ namespace UnityEngine
 			return Raycast(origin, direction, out hitInfo, distance, layerMask);
 		}
 
-		// Moller-Trumbore, both faces; the distance along the ray or -1.
+		// Moller-Trumbore, both faces; the distance along the ray or -1. Edges count (within rounding),
+		// so a ray down the edge two triangles share hits them.
 		static float Intersect(Vector3 o, Vector3 d, Vector3 a, Vector3 b, Vector3 c)
 		{
+			const float edge = 1e-5f;
 			Vector3 e1 = b - a, e2 = c - a, p = Vector3.Cross(d, e2);
 			float det = Vector3.Dot(e1, p);
 			if (Math.Abs(det) < 1e-8f) return -1;
 			float inv = 1f / det;
 			Vector3 s = o - a;
 			float u = Vector3.Dot(s, p) * inv;
-			if (u < 0 || u > 1) return -1;
+			if (u < -edge || u > 1 + edge) return -1;
 			Vector3 q = Vector3.Cross(s, e1);
 			float v = Vector3.Dot(d, q) * inv;
-			if (v < 0 || u + v > 1) return -1;
+			if (v < -edge || u + v > 1 + edge) return -1;
 			return Vector3.Dot(e2, q) * inv;
 		}
 	}

@@ -5,7 +5,8 @@ using UnityEngine;
 using Xunit;
 
 // A battle of Games/Stage1 as the Game scene runs it: GSManager → Battle → rounds → victory → the
-// next cut scene. The engine's prefabs aren't written, so they are built here and registered as assets.
+// next cut scene; a player's attack; and the same battle as the TutorialGame scene runs it (TGSManager).
+// The engine's prefabs aren't written, so they are built here and registered as assets.
 [Collection("Engine")]
 public class BattleRoundTests
 {
@@ -35,9 +36,12 @@ public class BattleRoundTests
 		return go;
 	}
 
-	// The Game scene's objects besides GSManager, and the prefabs its code loads.
-	static void GameScene()
+	// The battle scene's objects besides its manager, the prefabs its code loads, and the party as
+	// Deploy leaves it: Hero and Mage in the party and in the first two boxes, bound for Stage1.
+	static void GameScene(string level)
 	{
+		Application.LoadLevel(level);
+		StandIn.Frame();
 		TestEnv.Boot();
 		TestEnv.Map();
 		new GameObject("FIO").AddComponent<FIOController>();
@@ -45,7 +49,12 @@ public class BattleRoundTests
 		camera.AddComponent<Camera>();
 		camera.AddComponent<CameraController>();
 		new GameObject("Sound").AddComponent<SoundCon>();
-		new GameObject("FightCam").AddComponent<Camera>().gameObject.AddComponent<FightCamController>();
+		// The climax camera, its bloom wired before it wakes (it sets the HDR preset there).
+		GameObject fightCam = new GameObject("FightCam");
+		fightCam.SetActive(false);
+		fightCam.AddComponent<Camera>();
+		Set(fightCam.AddComponent<FightCamController>(), "_hdr", fightCam.AddComponent<BloomAndLensFlares>());
+		fightCam.SetActive(true);
 		SceneResourceCon resources = new GameObject("SceneResource").AddComponent<SceneResourceCon>();
 		TestEnv.Wire(resources);
 		// One range material for each mix of the move, attack and buff reaches.
@@ -72,10 +81,18 @@ public class BattleRoundTests
 		// The Done button covers the corner that Tap touches.
 		GUITextureButtonController done = ((GUITextureButtonController[])Get(buttons.GetComponentsInChildren<DoneButtonController>()[0], "_buttons"))[0];
 		((GUITexture)Get(done, "_button")).pixelInset = new Rect(0, 0, 100, 40);
+		// The skill list's window: 300 by 200 px at 500,200, with rows 50 px apart.
+		SkillListController skillList = ((GameObject)Resources.Load("Prefabs/UI/480p/SkillList")).GetComponent<SkillListController>();
+		Set(skillList, "_skillListElementHeight", 50f);
+		Set(Get(skillList, "_camera"), "_clippingRect", new Rect(500, 200, 300, 200));
+		Set(Get(skillList, "_camera"), "_slider", null);
 		Prefab(holder, "Prefabs/UI/480p/AllSkillListElement", typeof(AllSkillListElementController));
 		Prefab(holder, "Prefabs/UI/480p/SkillListElement", typeof(SkillListElementController));
 		Set(((GameObject)Resources.Load("Prefabs/UI/480p/SaveFileIO")).GetComponent<SaveFileIOController>(), "_slotPrefab", Prefab(holder, "Slot", typeof(SaveFileIOSlotController)));
-		Set(((GameObject)Resources.Load("Prefabs/UI/480p/PointGroup")).GetComponent<PointGroupController>(), "_prefab", Prefab(holder, "Point", typeof(TextMesh), typeof(MeshRenderer), typeof(PointController)));
+		// The damage numbers: their prefab, and a material for each kind (heal, damage, poison).
+		PointGroupController points = ((GameObject)Resources.Load("Prefabs/UI/480p/PointGroup")).GetComponent<PointGroupController>();
+		Set(points, "_prefab", Prefab(holder, "Point", typeof(TextMesh), typeof(MeshRenderer), typeof(PointController)));
+		Set(points, "_materials", Array.ConvertAll(new int[3], i => new Material((Shader)null)));
 		Prefab(holder, "Prefabs/Sundries/TargetArrow");
 		Prefab(holder, "Prefabs/Sundries/UnitInfo", typeof(UnitInfoController));
 		Prefab(holder, "Prefabs/Sundries/Shadow", typeof(MeshFilter), typeof(MeshRenderer), typeof(ShadowController));
@@ -86,18 +103,12 @@ public class BattleRoundTests
 			GameObject model = Prefab(holder, "Prefabs/Models/" + path, typeof(Animation), typeof(AniController), typeof(UnitSlotRegistry), controller);
 			foreach (string clip in new[] { "Idle", "CBIdle", "Walk", "Run", "CBRun" })
 				model.GetComponent<Animation>()[clip].wrapMode = WrapMode.Loop;
+			// Its portrait in the battle info: a blank texture.
+			StandIn.AddAsset("Textures/LargeFaces/480p/" + model.name, new Texture2D(2, 2, TextureFormat.ARGB32, false));
 		}
-	}
+		Prefab(holder, "Prefabs/UI/480p/AdviceBox", typeof(AdviceBoxController));
 
-	[Fact]
-	public void Stage1TakesTurnsByQuicknessItsEnemiesFollowTheirAIAndAWinGoesOnToTheNextCutScene()
-	{
-		TestEnv.Fresh();
-		Application.LoadLevel("Game");
-		StandIn.Frame();
-		GameScene();
 		Assert.True(AppHelper.CheckAllContainers());
-		// The party as Deploy leaves it: Hero and Mage in the party and in the first two boxes.
 		Players.Instance.Clear();
 		PlatoonCon.Instance.New();
 		foreach (int id in new[] { 0, 1 })
@@ -110,13 +121,29 @@ public class BattleRoundTests
 		ImmortalCon.NextFlag = 0;
 		TouchController.Instance.OnStart();
 		TouchController.Instance.IsLocked = false;
+	}
 
-		GSManager manager = new GameObject("GSManager").AddComponent<GSManager>();
+	// Waits for the manager's battle to show its win and lose conditions, and taps them away.
+	static Battle Begin(ManagerBase manager)
+	{
 		Battle battle = null;
-		Func<string> state = () => ((Delegate)Get(battle, "OnUpdateInternal"))?.Method.Name;
-		Assert.True(Until(() => (battle = (Battle)Get(manager, "_battle")) != null && state() == "OnUpdateDisplayCondition", 300));
-		// The win and lose conditions show until a tap.
+		Assert.True(Until(() => (battle = (Battle)Get(manager, "_battle")) != null && State(battle) == "OnUpdateDisplayCondition", 300));
 		Tap();
+		return battle;
+	}
+
+	// The name of the step a battle or a turn is in.
+	static string State(object owner)
+	{
+		return ((Delegate)Get(owner, "OnUpdateInternal"))?.Method.Name;
+	}
+
+	[Fact]
+	public void Stage1TakesTurnsByQuicknessItsEnemiesFollowTheirAIAndAWinGoesOnToTheNextCutScene()
+	{
+		TestEnv.Fresh();
+		GameScene("Game");
+		Battle battle = Begin(new GameObject("GSManager").AddComponent<GSManager>());
 		BattleSequence sequence = (BattleSequence)Get(battle, "_battleSequence");
 		Assert.True(Until(() => sequence.GetCurrent() != null, 300));
 		// Quickness 60 and 55 charge 3 a frame, the Slime's 50 charges 2: after 34 frames three units pass
@@ -128,7 +155,7 @@ public class BattleRoundTests
 		List<string> turns = new List<string>();
 		Assert.True(Until(() =>
 		{
-			if (state() == "OnUpdatePlayerTurn")
+			if (State(battle) == "OnUpdatePlayerTurn")
 				Tap();
 			if ((int)Get(battle, "_turnCount") > turns.Count)
 				turns.Add(sequence.GetCurrent().DefChar.ResourceName);
@@ -150,15 +177,120 @@ public class BattleRoundTests
 		Assert.Equal("EndCut1", ImmortalCon.NextStageName);
 	}
 
-	// A touch that begins and ends in the screen's corner.
-	static void Tap()
+	[Fact]
+	public void TheTutorialBattleShowsItsAdviceLocksTheFieldButtonsUntilATapAndForcesTheFirstMove()
+	{
+		TestEnv.Fresh();
+		GameScene("TutorialGame");
+		// The step that the tutorial deploy's start button leaves.
+		ImmortalCon.TutorialStep = 1;
+		TGSManager manager = new GameObject("TGSManager").AddComponent<TGSManager>();
+		string[] ments = new string[12];
+		for (int i = 0; i < ments.Length; i++)
+			ments[i] = "Ment" + i;
+		Set(manager, "_tutorialMents", ments);
+		Battle battle = Begin(manager);
+
+		// The first player turn asks for message 0 and locks the field buttons while it shows.
+		Assert.True(Until(() => State(battle) == "OnUpdatePlayerTurn", 300));
+		AdviceBoxController advice = AdviceBoxController.Instance;
+		WordWrapController text = (WordWrapController)Get(advice, "_text");
+		GUITextureButtonController done = ((GUITextureButtonController[])Get(DoneButtonController.Instance, "_buttons"))[0];
+		Assert.True(advice.IsPresent);
+		Assert.Equal("Ment0", text.GUIText.text);
+		Assert.Equal(2, ImmortalCon.TutorialStep);
+		Assert.True(done.IsDisabled);
+		Assert.True(SkillListController.Instance.IsDisabled);
+		// A tap closes it and unlocks them.
+		Tap(Screen.width / 2, Screen.height / 2);
+		Assert.False(advice.IsPresent);
+		Assert.False(done.IsDisabled);
+
+		// The Hero, at 0,0, may only move to the tile east of the first enemy: another tile in reach
+		// gives message 1 and the Hero stays.
+		PlayerTurn turn = (PlayerTurn)Get(battle, "_playerTurn");
+		Player hero = ((List<Player>)Get(battle, "_players"))[0];
+		Assert.True(Until(() => State(turn) == "OnUpdateTouchPosition", 300));
+		BattleField field = (BattleField)Get(battle, "_battleField");
+		Assert.True(field.IsMovable(1, 1));
+		TapTile(1, 1);
+		Assert.True(advice.IsPresent);
+		Assert.Equal("Ment1", text.GUIText.text);
+		Assert.True(done.IsDisabled);
+		Assert.Equal(new[] { 0, 0 }, new[] { hero.PosX, hero.PosY });
+		Assert.Equal("OnUpdateTouchPosition", State(turn));
+		Assert.Equal(2, ImmortalCon.TutorialStep);
+	}
+
+	[Fact]
+	public void APlayerTapsAnEnemyInReachChoosesASkillAndItsAttackCostsTheEnemyHPAndEarnsExp()
+	{
+		TestEnv.Fresh();
+		StandIn.Seed(1);
+		GameScene("Game");
+		Battle battle = Begin(new GameObject("GSManager").AddComponent<GSManager>());
+		// The first four turns wait, as in the first test; the Slime has come to 2,2 by the Hero's second.
+		PlayerTurn turn = (PlayerTurn)Get(battle, "_playerTurn");
+		Assert.True(Until(() =>
+		{
+			if (State(battle) == "OnUpdatePlayerTurn" && (int)Get(battle, "_turnCount") < 5)
+				Tap();
+			return State(turn) == "OnUpdateTouchPosition" && (int)Get(battle, "_turnCount") == 5;
+		}, 900));
+		Player hero = ((List<Player>)Get(battle, "_players"))[0];
+		Enemy slime = (Enemy)CharCon.Instance.Find(1001);
+		Assert.Equal(new[] { 0, 0, 2, 2 }, new[] { hero.PosX, hero.PosY, slime.PosX, slime.PosY });
+
+		// A tap on a free tile in reach moves the Hero there, beside the Slime; a tap on the Slime then
+		// shows the battle info and the list of the skills that reach it.
+		TapTile(2, 1);
+		Assert.True(Until(() => State(turn) == "OnUpdateTouchSkillPosition", 300));
+		Assert.Equal(new[] { 2, 1 }, new[] { hero.PosX, hero.PosY });
+		TapTile(2, 2);
+		Assert.Equal("OnUpdateConfirmSkill", State(turn));
+		Assert.True(Until(() => SkillListController.Instance.gameObject.activeSelf, 300));
+		// A tap just under the top of the list's window picks its first row, the Attack.
+		Tap(650, 390);
+		Skill attack = BattleInfoController.Instance.SelectedSkill;
+		Assert.Equal("Attack", attack.Name);
+		int point = SkillHelper.GetAttackPoint(attack, hero, slime, 0), hp = slime.HP, leftExp = slime.LeftExp;
+
+		// Done confirms it; the screenplays run and the turn ends. With this seed the attack hits, not
+		// critically: the damage is the attack point times a roll of 0.8 to 1.2.
+		Assert.True(Until(() => { Tap(); return State(turn) != "OnUpdateConfirmSkill"; }, 60));
+		Assert.True(Until(() => State(battle) != "OnUpdatePlayerTurn", 600));
+		Assert.False(slime.IsEvaded || slime.DoesHitCritical);
+		int damage = hp - slime.HP;
+		Assert.InRange(damage, (int)(point * 0.8f), (int)(point * 1.2f));
+		// Exp: half the Slime's exp in proportion to the damage, taken from what it has left, and half
+		// as much again for the Slime's level above the Hero's.
+		int exp = Math.Max(1, slime.DefEnemy.Exp / 2 * damage / slime.DefEnemy.Ability[Ability.Kind.kHitPoint]);
+		Assert.Equal(leftExp - exp, slime.LeftExp);
+		Assert.Equal(1, slime.Level - hero.Level);
+		Assert.Equal(exp + exp / 2, hero.Exp);
+	}
+
+	// A touch that begins and ends at a screen point, by default in the corner.
+	static void Tap(float x = 10, float y = 10)
 	{
 		foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Ended })
 		{
-			StandIn.SetTouches(new Touch(0, new Vector2(10, 10), phase));
+			StandIn.SetTouches(new Touch(0, new Vector2(x, y), phase));
 			StandIn.Frame();
 		}
 		StandIn.SetTouches();
+	}
+
+	// Centres the main camera on a point of a tile, off the diagonal that splits the tile's two
+	// triangles, and taps the middle of the screen, whose ray falls on that point. The battle reads
+	// the touch a frame after the panels do.
+	static void TapTile(int x, int y)
+	{
+		Vector3 tile = new Vector3(x + 0.3f, 0, y + 0.3f);
+		tile.y = MapController.Instance.SampleHeight(tile);
+		CameraController.Instance.SetTargetPosImmediately(tile);
+		Tap(Screen.width / 2, Screen.height / 2);
+		StandIn.Frame();
 	}
 
 	// Runs frames until done, at most maxFrames; false if it never was or the program quit.

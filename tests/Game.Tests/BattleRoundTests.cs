@@ -151,22 +151,25 @@ public class BattleRoundTests
 		Assert.Equal(new[] { "Hero102", "Mage102", "GoblinArcher102", "Slime68" },
 			Array.ConvertAll(new[] { 0, 1, 2, 3 }, i => sequence.Get(i).DefChar.ResourceName + sequence.Get(i).SequenceValue));
 
-		// Each player's turn ends on Done (a wait); the turns go round until the Hero's second.
+		// Each player's turn ends on Done (a wait), and Done lets the Slime's attack on the Hero go on;
+		// the turns go round until the Hero's second.
 		List<string> turns = new List<string>();
+		EnemyTurn enemyTurn = (EnemyTurn)Get(battle, "_enemyTurn");
 		Assert.True(Until(() =>
 		{
-			if (State(battle) == "OnUpdatePlayerTurn")
+			if (State(battle) == "OnUpdatePlayerTurn" || State(enemyTurn) == "OnUpdateConfirmSkill")
 				Tap();
 			if ((int)Get(battle, "_turnCount") > turns.Count)
 				turns.Add(sequence.GetCurrent().DefChar.ResourceName);
 			return turns.Count == 5;
 		}, 900));
 		Assert.Equal(new[] { "Hero", "Mage", "GoblinArcher", "Slime", "Hero" }, turns);
-		// The archer waits (Range 4: no player is that near its start); the Slime (FreeWill) closes in.
+		// The archer waits (Range 4: no player is that near its start); the Slime (FreeWill) closes in
+		// beside the Hero at 0,4.
 		BattleField field = (BattleField)Get(battle, "_battleField");
 		Enemy archer = (Enemy)CharCon.Instance.Find(1002), slime = (Enemy)CharCon.Instance.Find(1001);
-		Assert.Equal(new[] { 4, 5, 2, 2 }, new[] { archer.PosX, archer.PosY, slime.PosX, slime.PosY });
-		Assert.True(field.IsEnemy(2, 2));
+		Assert.Equal(new[] { 4, 5, 1, 4 }, new[] { archer.PosX, archer.PosY, slime.PosX, slime.PosY });
+		Assert.True(field.IsEnemy(1, 4));
 		Assert.True(field.IsEmpty(2, 5));
 
 		// The debug key S wins at once; GSManager then loads the stage's next cut scene.
@@ -206,7 +209,7 @@ public class BattleRoundTests
 		Assert.False(advice.IsPresent);
 		Assert.False(done.IsDisabled);
 
-		// The Hero, at 0,0, may only move to the tile east of the first enemy: another tile in reach
+		// The Hero, at 0,4, may only move to the tile east of the first enemy: another tile in reach
 		// gives message 1 and the Hero stays.
 		PlayerTurn turn = (PlayerTurn)Get(battle, "_playerTurn");
 		Player hero = ((List<Player>)Get(battle, "_players"))[0];
@@ -217,9 +220,26 @@ public class BattleRoundTests
 		Assert.True(advice.IsPresent);
 		Assert.Equal("Ment1", text.GUIText.text);
 		Assert.True(done.IsDisabled);
-		Assert.Equal(new[] { 0, 0 }, new[] { hero.PosX, hero.PosY });
+		Assert.Equal(new[] { 0, 4 }, new[] { hero.PosX, hero.PosY });
 		Assert.Equal("OnUpdateTouchPosition", State(turn));
 		Assert.Equal(2, ImmortalCon.TutorialStep);
+
+		// The tile east of the Slime, 3,5, is taken: the Hero walks there, and message 2 asks for a
+		// target (step 3). Picking the Slime then gives message 4 (step 4).
+		Tap(Screen.width / 2, Screen.height / 2);
+		Enemy slime = ((List<Enemy>)Get(battle, "_enemies"))[0];
+		Assert.Equal(new[] { 2, 5 }, new[] { slime.PosX, slime.PosY });
+		TapTile(3, 5);
+		Assert.True(Until(() => State(turn) == "OnUpdateTouchSkillPosition", 300));
+		Assert.Equal(new[] { 3, 5 }, new[] { hero.PosX, hero.PosY });
+		Assert.True(field.IsPlayer(3, 5) && field.IsEmpty(0, 4));
+		Assert.Equal("Ment2", text.GUIText.text);
+		Assert.Equal(3, ImmortalCon.TutorialStep);
+		Tap(Screen.width / 2, Screen.height / 2);
+		TapTile(2, 5);
+		Assert.Equal("OnUpdateConfirmSkill", State(turn));
+		Assert.Equal("Ment4", text.GUIText.text);
+		Assert.Equal(4, ImmortalCon.TutorialStep);
 	}
 
 	[Fact]
@@ -229,24 +249,25 @@ public class BattleRoundTests
 		StandIn.Seed(1);
 		GameScene("Game");
 		Battle battle = Begin(new GameObject("GSManager").AddComponent<GSManager>());
-		// The first four turns wait, as in the first test; the Slime has come to 2,2 by the Hero's second.
+		// The first four turns go as in the first test; the Slime has come to 1,4 by the Hero's second.
 		PlayerTurn turn = (PlayerTurn)Get(battle, "_playerTurn");
+		EnemyTurn enemyTurn = (EnemyTurn)Get(battle, "_enemyTurn");
 		Assert.True(Until(() =>
 		{
-			if (State(battle) == "OnUpdatePlayerTurn" && (int)Get(battle, "_turnCount") < 5)
+			if (State(battle) == "OnUpdatePlayerTurn" && (int)Get(battle, "_turnCount") < 5 || State(enemyTurn) == "OnUpdateConfirmSkill")
 				Tap();
 			return State(turn) == "OnUpdateTouchPosition" && (int)Get(battle, "_turnCount") == 5;
 		}, 900));
 		Player hero = ((List<Player>)Get(battle, "_players"))[0];
 		Enemy slime = (Enemy)CharCon.Instance.Find(1001);
-		Assert.Equal(new[] { 0, 0, 2, 2 }, new[] { hero.PosX, hero.PosY, slime.PosX, slime.PosY });
+		Assert.Equal(new[] { 0, 4, 1, 4 }, new[] { hero.PosX, hero.PosY, slime.PosX, slime.PosY });
 
 		// A tap on a free tile in reach moves the Hero there, beside the Slime; a tap on the Slime then
 		// shows the battle info and the list of the skills that reach it.
-		TapTile(2, 1);
+		TapTile(1, 5);
 		Assert.True(Until(() => State(turn) == "OnUpdateTouchSkillPosition", 300));
-		Assert.Equal(new[] { 2, 1 }, new[] { hero.PosX, hero.PosY });
-		TapTile(2, 2);
+		Assert.Equal(new[] { 1, 5 }, new[] { hero.PosX, hero.PosY });
+		TapTile(1, 4);
 		Assert.Equal("OnUpdateConfirmSkill", State(turn));
 		Assert.True(Until(() => SkillListController.Instance.gameObject.activeSelf, 300));
 		// A tap just under the top of the list's window picks its first row, the Attack.
@@ -281,12 +302,12 @@ public class BattleRoundTests
 		StandIn.SetTouches();
 	}
 
-	// Centres the main camera on a point of a tile, off the diagonal that splits the tile's two
-	// triangles, and taps the middle of the screen, whose ray falls on that point. The battle reads
-	// the touch a frame after the panels do.
+	// Centres the main camera on a tile's centre, on the diagonal that its two triangles share, and
+	// taps the middle of the screen, whose ray falls on that point. The battle reads the touch a
+	// frame after the panels do.
 	static void TapTile(int x, int y)
 	{
-		Vector3 tile = new Vector3(x + 0.3f, 0, y + 0.3f);
+		Vector3 tile = new Vector3(x + 0.5f, 0, y + 0.5f);
 		tile.y = MapController.Instance.SampleHeight(tile);
 		CameraController.Instance.SetTargetPosImmediately(tile);
 		Tap(Screen.width / 2, Screen.height / 2);

@@ -10,32 +10,6 @@ using Xunit;
 [Collection("Engine")]
 public class BattleRoundTests
 {
-	static object Get(object target, string field)
-	{
-		return target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
-	}
-
-	static void Set(object target, string field, object value)
-	{
-		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
-	}
-
-	// A prefab asset: an object under an inactive holder, each component's serialized fields wired.
-	static GameObject Prefab(Transform holder, string path, params Type[] types)
-	{
-		GameObject go = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
-		go.transform.parent = holder;
-		foreach (Type type in types)
-		{
-			Component c = go.AddComponent(type);
-			if (c is MonoBehaviour)
-				TestEnv.Wire(c);
-		}
-		if (path.Contains('/'))
-			StandIn.AddAsset(path, go);
-		return go;
-	}
-
 	// The battle scene's objects besides its manager, the prefabs its code loads, and the party as
 	// Deploy leaves it: Hero and Mage in the party and in the first two boxes, bound for Stage1.
 	static void GameScene(string level)
@@ -53,7 +27,7 @@ public class BattleRoundTests
 		GameObject fightCam = new GameObject("FightCam");
 		fightCam.SetActive(false);
 		fightCam.AddComponent<Camera>();
-		Set(fightCam.AddComponent<FightCamController>(), "_hdr", fightCam.AddComponent<BloomAndLensFlares>());
+		TestEnv.Set(fightCam.AddComponent<FightCamController>(), "_hdr", fightCam.AddComponent<BloomAndLensFlares>());
 		fightCam.SetActive(true);
 		SceneResourceCon resources = new GameObject("SceneResource").AddComponent<SceneResourceCon>();
 		TestEnv.Wire(resources);
@@ -74,39 +48,39 @@ public class BattleRoundTests
 			("TurnList", typeof(TurnListController)), ("PointGroup", typeof(PointGroupController)),
 			("SkillList", typeof(SkillListController)) };
 		foreach ((string name, Type type) in ui)
-			Prefab(holder, "Prefabs/UI/480p/" + name, type);
-		Transform buttons = Prefab(holder, "Prefabs/UI/480p/FieldButtons").transform;
+			TestEnv.Prefab(holder, "Prefabs/UI/480p/" + name, type);
+		Transform buttons = TestEnv.Prefab(holder, "Prefabs/UI/480p/FieldButtons").transform;
 		foreach (Type type in new[] { typeof(DoneButtonController), typeof(CancelButtonController), typeof(InfoButtonController), typeof(MenuButtonController) })
-			Prefab(buttons, type.Name, type);
+			TestEnv.Prefab(buttons, type.Name, type);
 		// The Done button covers the corner that Tap touches.
-		GUITextureButtonController done = ((GUITextureButtonController[])Get(buttons.GetComponentsInChildren<DoneButtonController>()[0], "_buttons"))[0];
-		((GUITexture)Get(done, "_button")).pixelInset = new Rect(0, 0, 100, 40);
+		GUITextureButtonController done = ((GUITextureButtonController[])TestEnv.Get(buttons.GetComponentsInChildren<DoneButtonController>()[0], "_buttons"))[0];
+		((GUITexture)TestEnv.Get(done, "_button")).pixelInset = new Rect(0, 0, 100, 40);
 		// The skill list's window: 300 by 200 px at 500,200, with rows 50 px apart.
 		SkillListController skillList = ((GameObject)Resources.Load("Prefabs/UI/480p/SkillList")).GetComponent<SkillListController>();
-		Set(skillList, "_skillListElementHeight", 50f);
-		Set(Get(skillList, "_camera"), "_clippingRect", new Rect(500, 200, 300, 200));
-		Set(Get(skillList, "_camera"), "_slider", null);
-		Prefab(holder, "Prefabs/UI/480p/AllSkillListElement", typeof(AllSkillListElementController));
-		Prefab(holder, "Prefabs/UI/480p/SkillListElement", typeof(SkillListElementController));
-		Set(((GameObject)Resources.Load("Prefabs/UI/480p/SaveFileIO")).GetComponent<SaveFileIOController>(), "_slotPrefab", Prefab(holder, "Slot", typeof(SaveFileIOSlotController)));
+		TestEnv.Set(skillList, "_skillListElementHeight", 50f);
+		TestEnv.Set(TestEnv.Get(skillList, "_camera"), "_clippingRect", new Rect(500, 200, 300, 200));
+		TestEnv.Set(TestEnv.Get(skillList, "_camera"), "_slider", null);
+		TestEnv.Prefab(holder, "Prefabs/UI/480p/AllSkillListElement", typeof(AllSkillListElementController));
+		TestEnv.Prefab(holder, "Prefabs/UI/480p/SkillListElement", typeof(SkillListElementController));
+		TestEnv.Set(((GameObject)Resources.Load("Prefabs/UI/480p/SaveFileIO")).GetComponent<SaveFileIOController>(), "_slotPrefab", TestEnv.Prefab(holder, "Slot", typeof(SaveFileIOSlotController)));
 		// The damage numbers: their prefab, and a material for each kind (heal, damage, poison).
 		PointGroupController points = ((GameObject)Resources.Load("Prefabs/UI/480p/PointGroup")).GetComponent<PointGroupController>();
-		Set(points, "_prefab", Prefab(holder, "Point", typeof(TextMesh), typeof(MeshRenderer), typeof(PointController)));
-		Set(points, "_materials", Array.ConvertAll(new int[3], i => new Material((Shader)null)));
-		Prefab(holder, "Prefabs/Sundries/TargetArrow");
-		Prefab(holder, "Prefabs/Sundries/UnitInfo", typeof(UnitInfoController));
-		Prefab(holder, "Prefabs/Sundries/Shadow", typeof(MeshFilter), typeof(MeshRenderer), typeof(ShadowController));
+		TestEnv.Set(points, "_prefab", TestEnv.Prefab(holder, "Point", typeof(TextMesh), typeof(MeshRenderer), typeof(PointController)));
+		TestEnv.Set(points, "_materials", Array.ConvertAll(new int[3], i => new Material((Shader)null)));
+		TestEnv.Prefab(holder, "Prefabs/Sundries/TargetArrow");
+		TestEnv.Prefab(holder, "Prefabs/Sundries/UnitInfo", typeof(UnitInfoController));
+		TestEnv.Prefab(holder, "Prefabs/Sundries/Shadow", typeof(MeshFilter), typeof(MeshRenderer), typeof(ShadowController));
 		// The unit models: the idle, walk and run clips loop, the others play once.
 		foreach (string path in new[] { "Players/Hero", "Players/Mage", "Enemies/Slime", "Enemies/GoblinArcher" })
 		{
 			Type controller = path.StartsWith("Players") ? typeof(PlayerController) : typeof(EnemyController);
-			GameObject model = Prefab(holder, "Prefabs/Models/" + path, typeof(Animation), typeof(AniController), typeof(UnitSlotRegistry), controller);
+			GameObject model = TestEnv.Prefab(holder, "Prefabs/Models/" + path, typeof(Animation), typeof(AniController), typeof(UnitSlotRegistry), controller);
 			foreach (string clip in new[] { "Idle", "CBIdle", "Walk", "Run", "CBRun" })
 				model.GetComponent<Animation>()[clip].wrapMode = WrapMode.Loop;
 			// Its portrait in the battle info: a blank texture.
 			StandIn.AddAsset("Textures/LargeFaces/480p/" + model.name, new Texture2D(2, 2, TextureFormat.ARGB32, false));
 		}
-		Prefab(holder, "Prefabs/UI/480p/AdviceBox", typeof(AdviceBoxController));
+		TestEnv.Prefab(holder, "Prefabs/UI/480p/AdviceBox", typeof(AdviceBoxController));
 
 		Assert.True(AppHelper.CheckAllContainers());
 		Players.Instance.Clear();
@@ -127,7 +101,7 @@ public class BattleRoundTests
 	static Battle Begin(ManagerBase manager)
 	{
 		Battle battle = null;
-		Assert.True(Until(() => (battle = (Battle)Get(manager, "_battle")) != null && State(battle) == "OnUpdateDisplayCondition", 300));
+		Assert.True(Until(() => (battle = (Battle)TestEnv.Get(manager, "_battle")) != null && State(battle) == "OnUpdateDisplayCondition", 300));
 		Tap();
 		return battle;
 	}
@@ -135,7 +109,7 @@ public class BattleRoundTests
 	// The name of the step a battle or a turn is in.
 	static string State(object owner)
 	{
-		return ((Delegate)Get(owner, "OnUpdateInternal"))?.Method.Name;
+		return ((Delegate)TestEnv.Get(owner, "OnUpdateInternal"))?.Method.Name;
 	}
 
 	[Fact]
@@ -144,7 +118,7 @@ public class BattleRoundTests
 		TestEnv.Fresh();
 		GameScene("Game");
 		Battle battle = Begin(new GameObject("GSManager").AddComponent<GSManager>());
-		BattleSequence sequence = (BattleSequence)Get(battle, "_battleSequence");
+		BattleSequence sequence = (BattleSequence)TestEnv.Get(battle, "_battleSequence");
 		Assert.True(Until(() => sequence.GetCurrent() != null, 300));
 		// Quickness 60 and 55 charge 3 a frame, the Slime's 50 charges 2: after 34 frames three units pass
 		// 100 together and keep their list order, players first.
@@ -154,19 +128,19 @@ public class BattleRoundTests
 		// Each player's turn ends on Done (a wait), and Done lets the Slime's attack on the Hero go on;
 		// the turns go round until the Hero's second.
 		List<string> turns = new List<string>();
-		EnemyTurn enemyTurn = (EnemyTurn)Get(battle, "_enemyTurn");
+		EnemyTurn enemyTurn = (EnemyTurn)TestEnv.Get(battle, "_enemyTurn");
 		Assert.True(Until(() =>
 		{
 			if (State(battle) == "OnUpdatePlayerTurn" || State(enemyTurn) == "OnUpdateConfirmSkill")
 				Tap();
-			if ((int)Get(battle, "_turnCount") > turns.Count)
+			if ((int)TestEnv.Get(battle, "_turnCount") > turns.Count)
 				turns.Add(sequence.GetCurrent().DefChar.ResourceName);
 			return turns.Count == 5;
 		}, 900));
 		Assert.Equal(new[] { "Hero", "Mage", "GoblinArcher", "Slime", "Hero" }, turns);
 		// The archer waits (Range 4: no player is that near its start); the Slime (FreeWill) closes in
 		// beside the Hero at 0,4.
-		BattleField field = (BattleField)Get(battle, "_battleField");
+		BattleField field = (BattleField)TestEnv.Get(battle, "_battleField");
 		Enemy archer = (Enemy)CharCon.Instance.Find(1002), slime = (Enemy)CharCon.Instance.Find(1001);
 		Assert.Equal(new[] { 4, 5, 1, 4 }, new[] { archer.PosX, archer.PosY, slime.PosX, slime.PosY });
 		Assert.True(field.IsEnemy(1, 4));
@@ -191,14 +165,14 @@ public class BattleRoundTests
 		string[] ments = new string[12];
 		for (int i = 0; i < ments.Length; i++)
 			ments[i] = "Ment" + i;
-		Set(manager, "_tutorialMents", ments);
+		TestEnv.Set(manager, "_tutorialMents", ments);
 		Battle battle = Begin(manager);
 
 		// The first player turn asks for message 0 and locks the field buttons while it shows.
 		Assert.True(Until(() => State(battle) == "OnUpdatePlayerTurn", 300));
 		AdviceBoxController advice = AdviceBoxController.Instance;
-		WordWrapController text = (WordWrapController)Get(advice, "_text");
-		GUITextureButtonController done = ((GUITextureButtonController[])Get(DoneButtonController.Instance, "_buttons"))[0];
+		WordWrapController text = (WordWrapController)TestEnv.Get(advice, "_text");
+		GUITextureButtonController done = ((GUITextureButtonController[])TestEnv.Get(DoneButtonController.Instance, "_buttons"))[0];
 		Assert.True(advice.IsPresent);
 		Assert.Equal("Ment0", text.GUIText.text);
 		Assert.Equal(2, ImmortalCon.TutorialStep);
@@ -211,10 +185,10 @@ public class BattleRoundTests
 
 		// The Hero, at 0,4, may only move to the tile east of the first enemy: another tile in reach
 		// gives message 1 and the Hero stays.
-		PlayerTurn turn = (PlayerTurn)Get(battle, "_playerTurn");
-		Player hero = ((List<Player>)Get(battle, "_players"))[0];
+		PlayerTurn turn = (PlayerTurn)TestEnv.Get(battle, "_playerTurn");
+		Player hero = ((List<Player>)TestEnv.Get(battle, "_players"))[0];
 		Assert.True(Until(() => State(turn) == "OnUpdateTouchPosition", 300));
-		BattleField field = (BattleField)Get(battle, "_battleField");
+		BattleField field = (BattleField)TestEnv.Get(battle, "_battleField");
 		Assert.True(field.IsMovable(1, 1));
 		TapTile(1, 1);
 		Assert.True(advice.IsPresent);
@@ -227,7 +201,7 @@ public class BattleRoundTests
 		// The tile east of the Slime, 3,5, is taken: the Hero walks there, and message 2 asks for a
 		// target (step 3). Picking the Slime then gives message 4 (step 4).
 		Tap(Screen.width / 2, Screen.height / 2);
-		Enemy slime = ((List<Enemy>)Get(battle, "_enemies"))[0];
+		Enemy slime = ((List<Enemy>)TestEnv.Get(battle, "_enemies"))[0];
 		Assert.Equal(new[] { 2, 5 }, new[] { slime.PosX, slime.PosY });
 		TapTile(3, 5);
 		Assert.True(Until(() => State(turn) == "OnUpdateTouchSkillPosition", 300));
@@ -250,15 +224,15 @@ public class BattleRoundTests
 		GameScene("Game");
 		Battle battle = Begin(new GameObject("GSManager").AddComponent<GSManager>());
 		// The first four turns go as in the first test; the Slime has come to 1,4 by the Hero's second.
-		PlayerTurn turn = (PlayerTurn)Get(battle, "_playerTurn");
-		EnemyTurn enemyTurn = (EnemyTurn)Get(battle, "_enemyTurn");
+		PlayerTurn turn = (PlayerTurn)TestEnv.Get(battle, "_playerTurn");
+		EnemyTurn enemyTurn = (EnemyTurn)TestEnv.Get(battle, "_enemyTurn");
 		Assert.True(Until(() =>
 		{
-			if (State(battle) == "OnUpdatePlayerTurn" && (int)Get(battle, "_turnCount") < 5 || State(enemyTurn) == "OnUpdateConfirmSkill")
+			if (State(battle) == "OnUpdatePlayerTurn" && (int)TestEnv.Get(battle, "_turnCount") < 5 || State(enemyTurn) == "OnUpdateConfirmSkill")
 				Tap();
-			return State(turn) == "OnUpdateTouchPosition" && (int)Get(battle, "_turnCount") == 5;
+			return State(turn) == "OnUpdateTouchPosition" && (int)TestEnv.Get(battle, "_turnCount") == 5;
 		}, 900));
-		Player hero = ((List<Player>)Get(battle, "_players"))[0];
+		Player hero = ((List<Player>)TestEnv.Get(battle, "_players"))[0];
 		Enemy slime = (Enemy)CharCon.Instance.Find(1001);
 		Assert.Equal(new[] { 0, 4, 1, 4 }, new[] { hero.PosX, hero.PosY, slime.PosX, slime.PosY });
 

@@ -6,11 +6,6 @@ using Xunit;
 [Collection("Engine")]
 public class SceneTests
 {
-	static void Set(object target, string field, object value)
-	{
-		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
-	}
-
 	// What the CutScene scene holds besides its manager: the boot object, fader, camera, sound and map.
 	static void CutSceneScene()
 	{
@@ -122,10 +117,10 @@ public class SceneTests
 		for (int i = 0; i < buttons.Length; i++)
 		{
 			buttons[i] = new GameObject("Button").AddComponent<GUITextureButtonController>();
-			Set(buttons[i], "_buttonTextures", new Texture[0]);
+			TestEnv.Set(buttons[i], "_buttonTextures", new Texture[0]);
 		}
-		Set(title, "_buttons", buttons[..5]);
-		Set(title, "_option", buttons[5]);
+		TestEnv.Set(title, "_buttons", buttons[..5]);
+		TestEnv.Set(title, "_option", buttons[5]);
 		go.SetActive(true);
 		StandIn.Frame();
 		return title;

@@ -50,6 +50,32 @@ public static class TestEnv
 		StandIn.Frame();
 	}
 
+	public static object Get(object target, string field)
+	{
+		return target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+	}
+
+	public static void Set(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+	}
+
+	/// <summary>A prefab asset: an object under an inactive holder, each component's serialized fields wired; one with a folder in its path is registered as an asset.</summary>
+	public static GameObject Prefab(Transform holder, string path, params Type[] types)
+	{
+		GameObject go = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
+		go.transform.parent = holder;
+		foreach (Type type in types)
+		{
+			Component c = go.AddComponent(type);
+			if (c is MonoBehaviour)
+				Wire(c);
+		}
+		if (path.Contains('/'))
+			StandIn.AddAsset(path, go);
+		return go;
+	}
+
 	// Puts each serialized object field that is still empty on a new child object; an array gets 4.
 	public static void Wire(Component owner)
 	{

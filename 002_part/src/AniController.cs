@@ -55,6 +55,8 @@ public class AniController : MonoBehaviour
             && _cAniState.wrapMode == WrapMode.Once
             && _cAniState.length - _cAniState.time < _crtFinish)
         {
+            // Taken before SetAnimation below clears it.
+            OnWhateverDelegate onCompleteAni = OnCompleteAni;
             if (_nAniName == null)
             {
                 if (_baseAniName != _cAniName)
@@ -72,12 +74,12 @@ public class AniController : MonoBehaviour
                 _nAniName = null;
             }
 
-            if (OnCompleteAni != null)
+            if (onCompleteAni != null)
             {
-                OnCompleteAni();
-                // The completion callback fires only once and is cleared before the next clip can
+                // The completion callback fires only once and is cleared before it runs, so it can
                 // register another.
                 OnCompleteAni = null;
+                onCompleteAni();
             }
         }
 

@@ -36,7 +36,7 @@ public class ArrowController: MonoBehaviour {
 			x = (int)(x * 0.6f);
 			y = (int)(y * 0.6f);
 		} else if ( ControlTower.Instance.ScrResolution ==
-												ControlTower.ScrRes.k640p ) {
+												ControlTower.ScrRes.k480p ) {
 			x = (int)(x * 0.45f);
 			y = (int)(y * 0.45f);
 		}

@@ -1094,7 +1094,7 @@ public class Battle
 	/// </summary>
 	void PrepareQuickLoad()
 	{
-		StreamReader reader = new StreamReader(AppHelper.GetDocumentsPath() + "QuickSave.dat");
+		StreamReader reader = File.Exists(AppHelper.GetDocumentsPath() + "QuickSave.dat") ? new StreamReader(AppHelper.GetDocumentsPath() + "QuickSave.dat") : null;
 		if(reader == null)
 		{
 			Debug.Log("Failed: reader = new StreamReader(" + AppHelper.GetDocumentsPath() + "QuickSave.dat)");

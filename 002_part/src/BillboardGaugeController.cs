@@ -184,7 +184,7 @@ public class BillboardGaugeController : MonoBehaviour
 		// The window is half the piece wide, so the texture piece holds a full half and an empty
 		// half side by side.
 		float pieceRectWidth = _pieceRect.width / width * 0.5f;
-		_offsetRange = new Vector2(offsetX, offsetX + pieceRectWidth);
+		_offsetRange = new Vector2(offsetX, pieceRectWidth);
 		_renderer.material.mainTextureScale = new Vector2(pieceRectWidth, _pieceRect.height / height);
 	}
 	

@@ -252,7 +252,7 @@ public class CutScenes
 			// Starts every step up to, but not including, the next awaiter. Example: for steps
 			// Move, Dialog (awaiter), Move with _csEnd at 0, only step 0 starts and _csEnd becomes
 			// 1.
-			if (!_cutScenes[_csEnd].IsAwaiter && _csEnd < _cutScenes.Length-1)
+			if (_csEnd < _cutScenes.Length && !_cutScenes[_csEnd].IsAwaiter)
 			{
 				int i;
 			
@@ -264,18 +264,15 @@ public class CutScenes
 					}
 				}
 
-				// If no awaiter remains, no step is started here, but _csEnd still moves to the
+				// If no awaiter remains, every step to the end is started and _csEnd moves to the
 				// end.
-				if (i < _cutScenes.Length)
+				for (int j = _csEnd; j < i; j++)
 				{
-					for (int j = _csEnd; j < i; j++)
+					if (!_cutScenes[j].OnStart(false))
 					{
-						if (!_cutScenes[j].OnStart(false))
-						{
-							AppHelper.Quit("Failed: _cutScenes[" + j + "].OnStart()");
-						
-							return true;
-						}
+						AppHelper.Quit("Failed: _cutScenes[" + j + "].OnStart()");
+					
+						return true;
 					}
 				}
 				

@@ -118,7 +118,7 @@ public class DTBillboard : MonoBehaviour
 		if(_renderBack)
 		{
 			// A lower queue value makes this draw before default geometry.
-			_renderer.material.renderQueue = -10;
+			_renderer.material.renderQueue -= 10;
 		}
 
 		// シャドウ関連の具体属性をオフ
@@ -337,7 +337,7 @@ public class DTBillboard : MonoBehaviour
 		
 		if(_renderBack)
 		{
-			_renderer.material.renderQueue = -10;
+			_renderer.material.renderQueue -= 10;
 		}
 		
 		// シャドウ関連の具体属性をオフ

@@ -16,6 +16,7 @@ public class DelayAndRampDownController : MonoBehaviour {
 	private ParticleEmitter _emitter = null;
 	private float _originalMinEmission = 0;
 	private float _originalMaxEmission = 0;
+	private float _originalRampDownTime = 0;
 
 	void Start () {
 		_emitter = particleEmitter;
@@ -26,6 +27,7 @@ public class DelayAndRampDownController : MonoBehaviour {
 
 		_originalMinEmission = _emitter.minEmission;
 		_originalMaxEmission = _emitter.maxEmission;
+		_originalRampDownTime = _rampDownTime;
 		// Emission is held off until the delay elapses.
 		_emitter.emit = false;
 	}
@@ -41,10 +43,10 @@ public class DelayAndRampDownController : MonoBehaviour {
 		if(_delayTime + _stayTime < 0) {
 			_rampDownTime -= Time.deltaTime;
 			_rampDownTime = _rampDownTime < 0 ? 0 : _rampDownTime;
-			// With a ramp of 1 second the remaining time is the emission factor, e.g. 0.5s left
-			// gives half.
-			_emitter.minEmission = _originalMinEmission * _rampDownTime;
-			_emitter.maxEmission = _originalMaxEmission * _rampDownTime;
+			// The remaining share of the ramp is the emission factor, e.g. 1 s left of 2 s gives
+			// half.
+			_emitter.minEmission = _originalMinEmission * _rampDownTime / _originalRampDownTime;
+			_emitter.maxEmission = _originalMaxEmission * _rampDownTime / _originalRampDownTime;
 			if(_rampDownTime == 0) {
 				enabled = false;
 			}

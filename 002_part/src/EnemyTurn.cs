@@ -1315,7 +1315,7 @@ public class EnemyTurn : UnitTurn
             {
                 _counterTPConsumed = 0;
             }
-            _bCounter = _bEnableCounter;
+            _bCounter = _bCounter && _bEnableCounter;
         }
         // Waits until the battle info panel has released its skill selection before playing.
         if (BattleInfoController.Instance.SelectedSkill == null)

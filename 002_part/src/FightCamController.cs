@@ -66,14 +66,14 @@ public class FightCamController : MonoBehaviour
             _hdr.enabled = (GameSettings.HDR == 0) ? false : true;
         }
 
-        if (GameSettings.HDR == 1)
+        if (_hdr != null && GameSettings.HDR == 1)
         {
             _hdr.bloomIntensity = 0.5f;
             _hdr.bloomThreshhold = 0.3f;
             _hdr.bloomBlurIterations = 1;
             _hdr.sepBlurSpread = 0.1f;
         }
-        else if (GameSettings.HDR == 2)
+        else if (_hdr != null && GameSettings.HDR == 2)
         {
             _hdr.bloomIntensity = 0.5f;
             _hdr.bloomThreshhold = 0.25f;

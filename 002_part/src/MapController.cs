@@ -232,6 +232,7 @@ public class MapController : MonoBehaviour
 			_filter.sharedMesh = null;
 		}
 		_renderer.material.mainTexture = null;
+		_currentMapPath = string.Empty;
 		if (_obstacles != null)
 		{
 			foreach (GameObject obstacle in _obstacles)

@@ -52,8 +52,8 @@ public class PartySlotController : MonoBehaviour
                     if(_back.GetScreenRect().Contains(t.currentPos)){
                         SoundCon.Instance.PlaySound(_sound);
                         InventoryStatusController.Instance.Show(Players.Instance[Players.Instance.FindByID(_identifier)], true);
-                        _bTouched = false;
                     }
+                    _bTouched = false;
                 }
             }
         }

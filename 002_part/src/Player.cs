@@ -24,6 +24,8 @@ public class Player : UnitInfo {
 
 	private bool LoadWeapon() {
 		if (_itemWeapon != null) {
+			// Weapon objects from an earlier load are destroyed before new ones are made.
+			DestroyWeaponGameObject();
 			if (!_itemWeapon.LoadResource()) {
 				return false;
 			}

@@ -200,6 +200,9 @@ public class SSManager : ManagerBase
 	{
 		if ( FIOController.Instance.IsFadeOutCompleted() == true )
 		{
+			// Cleared first, so a continue file that fails a check below is read once and the title
+			// fades back in.
+			OnUpdate = null;
 			int flag;
 			if ( TitleController.Instance.ContinueFileName == "ContinueDeploy.dat" )
 			{
@@ -232,6 +235,7 @@ public class SSManager : ManagerBase
 				if ( !AppHelper.DoesHaveMoreData( reader, "Battle::checker" ) )
 				{
 					reader.Close();
+					FIOController.Instance.FadeIn();
 					return;
 				}
 				
@@ -242,12 +246,14 @@ public class SSManager : ManagerBase
 				{
 					Debug.Log( "Wrong quick save file: opener" );
 					reader.Close();
+					FIOController.Instance.FadeIn();
 					return;
 				}
 				
 				if ( !AppHelper.DoesHaveMoreData( reader, "Battle::stageFileName" ) )
 				{
 					reader.Close();
+					FIOController.Instance.FadeIn();
 					return;
 				}
 				ImmortalCon.NextStageName = reader.ReadLine();
@@ -260,9 +266,6 @@ public class SSManager : ManagerBase
 				
 				Application.LoadLevel( "Game" );
 			}
-			
-			// On the early returns above OnUpdate stays set, so the read is retried next frame.
-			OnUpdate = null;
 		}
 	}
 	#endregion 匿名

@@ -242,6 +242,8 @@ public class SaveFileIOController : MonoBehaviour
     void OnUpdateQuickLoad()
     {
         if(FIOController.Instance.IsFadeOutCompleted()){
+            // A file that fails a check below goes back as the back button does.
+            OnUpdateInternal = OnUpdateBack;
             // A missing file throws here instead of yielding null.
             StreamReader reader = new StreamReader(AppHelper.GetDocumentsPath()+"QuickSave.dat");
             if(reader == null){
@@ -257,8 +259,7 @@ public class SaveFileIOController : MonoBehaviour
     
             // 오프너
             string opener = reader.ReadLine();
-            // Files without the expected opener are rejected, leaving the screen dark and this
-            // step retrying each frame.
+            // Files without the expected opener are rejected.
             if(opener != "[QuickSaveOpener]"){
                 Debug.Log("Wrong quick save file: opener");
                 reader.Close();

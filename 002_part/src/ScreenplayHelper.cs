@@ -291,9 +291,8 @@ public class SkillScreenplayTargetAnimation : SkillScreenplay
                     if (field.IsEmpty(posX, posY))
                     {
                         field.SetObstacle(targets[0].PosX, targets[0].PosY, BattleField.ObstacleKind.kNone);
-                        // The pushed target is marked with the user's side, so this assumes the
-                        // target shares the user's kind of obstacle.
-                        field.SetObstacle(posX, posY, (user is Player) ? BattleField.ObstacleKind.kPlayer : BattleField.ObstacleKind.kEnemy);
+                        // The pushed target keeps its own side on the new cell.
+                        field.SetObstacle(posX, posY, (targets[0] is Player) ? BattleField.ObstacleKind.kPlayer : BattleField.ObstacleKind.kEnemy);
 
                         // Adds 0.5 to aim at the cell centre, e.g. cell (3,4) becomes world (3.5,
                         // 0, 4.5).

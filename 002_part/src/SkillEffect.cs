@@ -26,7 +26,7 @@ public class SkillEffect
 	private int _probability;
 	protected Category _kind;
 	private bool _bMagicalEffect = false;
-	private SkillScreenplay[] _screenplays;
+	private SkillScreenplay[] _screenplays = new SkillScreenplay[0];
 	
 	public SkillEffect()
 	{
@@ -49,7 +49,7 @@ public class SkillEffect
 		//SCREENPLAY!
 		if( !AppHelper.DoesHaveMoreData( reader, "SkillEffect::count" ) ) return false;
 		int count = int.Parse( reader.ReadLine() );
-		// With a count of 0 or less _screenplays stays null, which Ready and Play then iterate.
+		// With a count of 0 or less _screenplays stays empty, and Ready and Play run no screenplay.
 		if( count > 0 )
 		{
 			_screenplays = new SkillScreenplay[count];

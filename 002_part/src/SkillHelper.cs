@@ -25,7 +25,7 @@ public static class SkillHelper
 			}
 		}
 		//能力の平均値を求める。
-		int average = abilitySum / abilityCount;
+		int average = abilityCount > 0 ? abilitySum / abilityCount : 0;
 		//スキルの威力になる。
 		return Mathf.Min( simpleEffect.MinValue + average * simpleEffect.Weight / 1000, simpleEffect.MaxValue );
 	}

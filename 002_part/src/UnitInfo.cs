@@ -481,9 +481,8 @@ public abstract class UnitInfo : CharInfo
 
             --_currentStatus.turnLefts[2];
             if (_currentStatus.turnLefts[2] <= 0) {
-                // Poison ending clears the curse's ability values, not a poison value. Poison has
-                // no ability values of its own.
-                _currentStatus.cursing.Clear();
+                // Poison has no ability values of its own, so a curse still running keeps its
+                // values.
                 _armedVehicleController.UnitInfoController.ChangeState(2, false);
             }
         }
@@ -514,11 +513,11 @@ public abstract class UnitInfo : CharInfo
         _armedVehicleController.ChangeDirImmediately(dir);
 
         // HP and mana must be set after the ability values exist, since their maximum comes from
-        // GetCurrentAbility. Clearing effects afterwards means a stale blessing cannot remain in
-        // that maximum.
+        // GetCurrentAbility. Clearing effects first means a stale blessing cannot remain in that
+        // maximum.
+        this.ClearAllMagicalEffects(false);
         this.SetHP(this.GetCurrentAbility(Ability.Kind.kHitPoint));
         this.SetMana(this.GetCurrentAbility(Ability.Kind.kMana));
-        this.ClearAllMagicalEffects(false);
         _currentStatus.sequenceValue = 0;
 
         // Takes the backup after the reset, so a save made before any action records the full

@@ -295,8 +295,6 @@ public class UnitTurn {
 			}
 
 			AddExp(p, exp);
-		} else {
-			AddExp(p, e.Level - p.Level + 2);
 		}
 	}
 

@@ -175,7 +175,7 @@ public class VehicleController : MonoBehaviour
 		if(speed == 0f)
 			speed = (bRun == true) ? 7f : 3f;
 
-		_velocity = Vector3Helper.GetVelocity(_transform.position, _targetPos, speed);
+		_velocity = Vector3Helper.GetVelocity(new Vector3(_transform.position.x, 0f, _transform.position.z), _targetPos, speed);
 	}
 	
 	public void ChangeDir(DirDefs.CharDir dir)

@@ -190,7 +190,8 @@ namespace UnityEngine
 		public Texture mainTexture { get; set; }
 		public Vector2 mainTextureOffset { get; set; }
 		public Vector2 mainTextureScale { get; set; } = new Vector2(1, 1);
-		public int renderQueue { get; set; }
+		// A shader's own queue; 2000 is the one opaque geometry draws in.
+		public int renderQueue { get; set; } = 2000;
 
 		public void SetTexture(string propertyName, Texture texture) { if (propertyName == "_MainTex") mainTexture = texture; }
 	}

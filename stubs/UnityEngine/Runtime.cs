@@ -36,27 +36,29 @@ namespace UnityEngine
 	// Fed by StandIn.SetKey and StandIn.SetTouches.
 	public static class Input
 	{
-		static readonly HashSet<KeyCode> _down = new HashSet<KeyCode>(), _up = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> _down = new HashSet<KeyCode>(), _pressed = new HashSet<KeyCode>(), _up = new HashSet<KeyCode>();
 		internal static Touch[] _touches = new Touch[0];
 
 		public static bool multiTouchEnabled { get; set; }
 		public static int touchCount { get { return _touches.Length; } }
 
 		public static bool GetKey(KeyCode key) { return _down.Contains(key); }
+		public static bool GetKeyDown(KeyCode key) { return _pressed.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return _up.Contains(key); }
 		public static Touch GetTouch(int index) { return _touches[index]; }
 
 		internal static void SetKey(KeyCode key, bool down)
 		{
-			if (down) _down.Add(key);
+			if (down) { if (_down.Add(key)) _pressed.Add(key); }
 			else if (_down.Remove(key)) _up.Add(key);
 		}
 
-		internal static void EndFrame() { _up.Clear(); }
+		internal static void EndFrame() { _pressed.Clear(); _up.Clear(); }
 
 		internal static void Clear()
 		{
 			_down.Clear();
+			_pressed.Clear();
 			_up.Clear();
 			_touches = new Touch[0];
 		}

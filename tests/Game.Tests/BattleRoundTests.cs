@@ -83,6 +83,8 @@ public class BattleRoundTests
 		TestEnv.Prefab(holder, "Prefabs/UI/480p/AdviceBox", typeof(AdviceBoxController));
 
 		Assert.True(AppHelper.CheckAllContainers());
+		// A battle that an earlier test left running still holds its units.
+		CharCon.Instance.Clear();
 		Players.Instance.Clear();
 		PlatoonCon.Instance.New();
 		foreach (int id in new[] { 0, 1 })
@@ -125,19 +127,25 @@ public class BattleRoundTests
 		Assert.Equal(new[] { "Hero102", "Mage102", "GoblinArcher102", "Slime68" },
 			Array.ConvertAll(new[] { 0, 1, 2, 3 }, i => sequence.Get(i).DefChar.ResourceName + sequence.Get(i).SequenceValue));
 
-		// Each player's turn ends on Done (a wait), and Done lets the Slime's attack on the Hero go on;
-		// the turns go round until the Hero's second.
+		// Each player's turn ends on Done (a wait), and Done lets the Slime's attack on the Hero go on:
+		// the Hero could counter, but its player didn't choose to; the turns go round until the Hero's
+		// second.
 		List<string> turns = new List<string>();
 		EnemyTurn enemyTurn = (EnemyTurn)TestEnv.Get(battle, "_enemyTurn");
+		bool counterable = false, countered = false;
 		Assert.True(Until(() =>
 		{
+			counterable |= State(enemyTurn) == "OnUpdateConfirmSkill" && (bool)TestEnv.Get(enemyTurn, "_bEnableCounter");
 			if (State(battle) == "OnUpdatePlayerTurn" || State(enemyTurn) == "OnUpdateConfirmSkill")
 				Tap();
+			countered |= (bool)TestEnv.Get(enemyTurn, "_bCounter");
 			if ((int)TestEnv.Get(battle, "_turnCount") > turns.Count)
 				turns.Add(sequence.GetCurrent().DefChar.ResourceName);
 			return turns.Count == 5;
 		}, 900));
 		Assert.Equal(new[] { "Hero", "Mage", "GoblinArcher", "Slime", "Hero" }, turns);
+		Assert.True(counterable);
+		Assert.False(countered);
 		// The archer waits (Range 4: no player is that near its start); the Slime (FreeWill) closes in
 		// beside the Hero at 0,4.
 		BattleField field = (BattleField)TestEnv.Get(battle, "_battleField");
@@ -263,6 +271,82 @@ public class BattleRoundTests
 		Assert.Equal(leftExp - exp, slime.LeftExp);
 		Assert.Equal(1, slime.Level - hero.Level);
 		Assert.Equal(exp + exp / 2, hero.Exp);
+	}
+
+	// The battle's units once Battle has placed them: the Hero beside the Slime at 2,5.
+	static Battle Placed(out Player hero, out Enemy slime)
+	{
+		TestEnv.Fresh();
+		GameScene("Game");
+		Battle battle = Begin(new GameObject("GSManager").AddComponent<GSManager>());
+		hero = ((List<Player>)TestEnv.Get(battle, "_players"))[0];
+		slime = (Enemy)CharCon.Instance.Find(1001);
+		hero.ArmedVehicleController.SetImmediately(1, 5, DirDefs.CharDir.kEast);
+		return battle;
+	}
+
+	[Fact]
+	public void EffectsKeepTheirOwnValuesAndABattleStartsAtTheRealMaximum()
+	{
+		Placed(out Player hero, out Enemy slime);
+		// A curse that outlasts a poison keeps its -5 on Attack when the poison ends.
+		int attack = hero.GetCurrentAbility(Ability.Kind.kAttack);
+		hero.SetCursing((int)Ability.Kind.kAttack, 5, 3);
+		hero.SetInfection(1, 1);
+		hero.UpdateMagicalEffects();
+		Assert.Equal(attack - 5, hero.GetCurrentAbility(Ability.Kind.kAttack));
+
+		// A blessing on HP left from the last battle is gone, and the HP is the maximum without it.
+		hero.SetBlessing((int)Ability.Kind.kHitPoint, 30, 3);
+		hero.ReadyForBattle(1, 5, DirDefs.CharDir.kEast);
+		Assert.Equal(hero.GetCurrentAbility(Ability.Kind.kHitPoint), hero.HP);
+	}
+
+	[Fact]
+	public void APushedEnemyStaysAnEnemyOnItsNewTileAndHittingAnAllyEarnsNoExp()
+	{
+		Battle battle = Placed(out Player hero, out Enemy slime);
+		BattleField field = (BattleField)TestEnv.Get(battle, "_battleField");
+		Skill push = new Skill();
+		Assert.True(push.Load(new System.IO.StringReader("9\nT\nT\nT\nD\nD\nD\n0\nFalse\n0\nAttack\n\n1\n0\n0\n1\n"
+			+ "EffectAttackWithPush\n100\nFalse\n1\nScreenplayTargetAnimation\nFalse\n0\nHit\n1\n0\n1000\n99\n")));
+		slime.Stimulation = 10;
+		push.Effects[0].Screenplays[0].Start(hero, new List<UnitInfo> { slime }, push, field);
+		Assert.True(field.IsEnemy(3, 5));
+		Assert.True(field.IsEmpty(2, 5));
+
+		// Exp is worked out for the enemies that a player's attack hurts; an ally hurt earns nothing.
+		int exp = hero.Exp;
+		typeof(UnitTurn).GetMethod("CalcExp", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(TestEnv.Get(battle, "_playerTurn"), new object[] { hero, null, hero.HP });
+		Assert.Equal(exp, hero.Exp);
+	}
+
+	[Fact]
+	public void AUnitWalksAtItsGroundSpeedEndsItsClipAndReloadsOneWeapon()
+	{
+		Placed(out Player hero, out Enemy slime);
+		// From 3 units up, a walk at 3 a second covers a tenth of a tile a frame.
+		VehicleController walker = hero.ArmedVehicleController;
+		walker.Transform.position = new Vector3(1.5f, 3f, 5.5f);
+		walker.SetTargetPos(new Vector3(1.5f, 0f, 1.5f), false, 3f);
+		StandIn.Frame();
+		Assert.Equal(5.4f, walker.Transform.position.z, 3);
+
+		// A one-shot clip calls back when it ends and the unit goes back to its base clip.
+		bool completed = false;
+		walker.AniController.SetAnimation("Attack");
+		walker.AniController.OnCompleteAniCallback = () => completed = true;
+		Assert.True(Until(() => completed, 60));
+
+		// Loading the Hero's resources again replaces its sword, and the old one is gone.
+		Transform holder = new GameObject("Weapons").transform;
+		holder.gameObject.SetActive(false);
+		TestEnv.Prefab(holder, "Prefabs/Items/Weapons/Sword");
+		Assert.True(hero.LoadWeapon(DefItemCon.Instance.Find(0)));
+		GameObject sword = (GameObject)TestEnv.Get(hero, "_mainWeapon");
+		Assert.True(hero.LoadResources());
+		Assert.True(sword == null);
+		Assert.True((GameObject)TestEnv.Get(hero, "_mainWeapon") != null);
 	}
 
 	// A touch that begins and ends at a screen point, by default in the corner.

@@ -111,6 +111,18 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void ADestroyedMapLoadsAgainFromTheSamePath()
+	{
+		TestEnv.Fresh();
+		MapController map = LoadMap("Maps/Field1.txt");
+		map.Destroy();
+		Assert.Null(map.SharedMesh);
+		Assert.True(map.LoadMap("Maps/Field1.txt"));
+		Assert.NotNull(map.SharedMesh);
+		Assert.Equal(2, map.GetComponentsInChildren<Transform>().Length);
+	}
+
+	[Fact]
 	public void MovableReachStopsAtObstaclesAndTheOtherSide()
 	{
 		BattleField field = NewField();

@@ -40,7 +40,8 @@ public class DefinitionsTests
 	}
 
 	// One skill read from text: a weapon-slot target particle and a skill-target particle before the
-	// power lines; effect 0 averages Attack and HitPoint, effect 1 is capped.
+	// power lines; effect 0 averages Attack and HitPoint, effect 1 is capped, effect 2 has neither
+	// screenplays nor masked abilities.
 	[Fact]
 	public void SkillPowerAveragesTheMaskedAbilitiesWeighsAndCaps()
 	{
@@ -50,8 +51,8 @@ public class DefinitionsTests
 			+ "ScreenplayTargetParticle\nFalse\n3\nAssets/Resources/Prefabs/FX/Arrow.prefab\nTrue\n"
 			+ "ScreenplaySkillTargetParticle\nTrue\n4\nAssets/Resources/Prefabs/FX/Burst.prefab\n" + s;
 		Skill skill = new Skill();
-		Assert.True(skill.Load(new StringReader("9\nT\nT\nT\nD\nD\nD\n0\nFalse\n0\nAttack\n\n1\n0\n0\n2\n"
-			+ effect("5\n3\n500\n999\n") + effect("1\n0\n1000\n15\n"))));
+		Assert.True(skill.Load(new StringReader("9\nT\nT\nT\nD\nD\nD\n0\nFalse\n0\nAttack\n\n1\n0\n0\n3\n"
+			+ effect("5\n3\n500\n999\n") + effect("1\n0\n1000\n15\n") + "EffectAttack\n100\nFalse\n0\n0\n7\n500\n99\n")));
 		Assert.True(((SkillScreenplayTargetParticle)skill.Effects[1].Screenplays[0]).DoesUseWeaponSlot);
 		Assert.Equal(4, skill.Effects[1].Screenplays[1].Frame);
 
@@ -59,6 +60,8 @@ public class DefinitionsTests
 		Assert.True(hero.InitializeWithoutLoading(0));		// level 0: Attack 20, HitPoint 100
 		Assert.Equal(3 + (20 + 100) / 2 * 500 / 1000, SkillHelper.GetSkillPower(skill, 0, hero));
 		Assert.Equal(15, SkillHelper.GetSkillPower(skill, 1, hero));
+		Assert.Equal(7, SkillHelper.GetSkillPower(skill, 2, hero));
+		skill.Effects[2].Ready();
 	}
 
 	[Fact]

@@ -136,6 +136,42 @@ public class SaveTests
 		Assert.False(File.Exists(path));
 	}
 
+	// Continue and the save screen's quick load at the title, as the Starter scene runs them: a file
+	// that isn't a quick save is read once and the title comes back.
+	[Fact]
+	public void AContinueOrQuickLoadOfAFileThatIsNoQuickSaveGoesBackToTheTitle()
+	{
+		string data = Session("Starter");
+		foreach (string name in new[] { "ContinueGame.dat", "QuickSave.dat" })
+			File.WriteAllText(data + "/" + name, "checker\n[SaveOpener]\nStage1\n");
+		new GameObject("FIO").AddComponent<FIOController>();
+		new GameObject("Sound").AddComponent<SoundCon>();
+		TestEnv.Map();
+		Transform holder = new GameObject("Prefabs").transform;
+		holder.gameObject.SetActive(false);
+		foreach ((string name, System.Type type) in new[] { ("Title", typeof(TitleController)), ("Option", typeof(OptionController)), ("ConfirmBox", typeof(ConfirmBoxController)), ("SaveFileIO", typeof(SaveFileIOController)) })
+			TestEnv.Prefab(holder, "Prefabs/UI/480p/" + name, type);
+		TestEnv.Set(((GameObject)Resources.Load("Prefabs/UI/480p/SaveFileIO")).GetComponent<SaveFileIOController>(), "_slotPrefab", TestEnv.Prefab(holder, "Slot", typeof(SaveFileIOSlotController)));
+		SSManager manager = new GameObject("SSManager").AddComponent<SSManager>();
+		for (int i = 0; i < 30; i++) StandIn.Frame();
+		Assert.Equal("ContinueGame.dat", TitleController.Instance.ContinueFileName);
+
+		typeof(SSManager).GetMethod("OnButton", Any).Invoke(manager, new object[] { 0 });
+		for (int i = 0; i < 60; i++) StandIn.Frame();
+		Assert.Null(TestEnv.Get(manager, "OnUpdate"));
+		Assert.True(FIOController.Instance.IsFadeIn());
+
+		SaveFileIOController screen = SaveFileIOController.Instance;
+		screen.Show(false);
+		for (int i = 0; i < 60; i++) StandIn.Frame();
+		typeof(SaveFileIOController).GetMethod("OnSelectedQuickLoad", Any).Invoke(screen, new object[] { null });
+		for (int i = 0; i < 60; i++) StandIn.Frame();
+		Assert.Null(TestEnv.Get(screen, "OnUpdateInternal"));
+		Assert.False(screen.gameObject.activeSelf);
+		Assert.True(FIOController.Instance.IsFadeIn());
+		Assert.Equal("Starter", Application.loadedLevelName);
+	}
+
 	[Fact]
 	public void QuickSaveIsAcceptedByItsChecksAndAMissingOrExtraBlockIsRefused()
 	{
@@ -183,5 +219,9 @@ public class SaveTests
 			prepare.Invoke(battle, null);
 			Assert.Equal(0, ImmortalCon.NextFlag);
 		}
+		// With no quick save at all the battle goes on as well.
+		File.Delete(path);
+		prepare.Invoke(battle, null);
+		Assert.Equal(0, ImmortalCon.NextFlag);
 	}
 }

@@ -76,7 +76,13 @@ public class SceneTests
 		Assert.True(ImmortalCon.IsEdwardDevil);
 		Assert.Equal("EndCut1", ImmortalCon.NextStageName);
 		Assert.Equal(88, ImmortalCon.NextFlag);
-		ImmortalCon.IsEdwardDevil = false;
+
+		// A last group with no wait after it runs to the end as well.
+		cutScenes = new CutScenes();
+		Assert.True(cutScenes.LoadCutScenes(new StringReader("2\nCutSceneDevilEdward\nFalse\nCutSceneNextStage\nStage1\n")));
+		Assert.True(Run(cutScenes, 5));
+		Assert.False(ImmortalCon.IsEdwardDevil);
+		Assert.Equal("Stage1", ImmortalCon.NextStageName);
 	}
 
 	[Fact]

@@ -488,7 +488,7 @@ public class Battle
 			_bVictory			= true;
 		}
 		
-		if(Input.GetKeyUp(KeyCode.L))
+		if(Input.GetKeyUp(KeyCode.L) && _currentLevelUpPlayer != null)
 		{
 			SetUpdateInternal(OnUpdateLevelUp);
 		}

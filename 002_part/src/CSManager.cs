@@ -110,7 +110,7 @@ public class CSManager : ManagerBase
 	
 	private void Cleanup()
 	{
-		_cutScenes.OnDestroy();
+		if (_cutScenes != null) _cutScenes.OnDestroy();
 		_cutScenes = null;
 		
 		CharCon.Instance.Clear();

@@ -119,6 +119,7 @@ public class CameraController : MonoBehaviour
 			_bShake = value;
 			if (!_bShake) {
 				_posShaker = Vector3.zero;
+				_bShakeTimeControl = false;
 			}			else {
 				_nextShakeChangeTime = Time.time;
 			}
@@ -366,7 +367,7 @@ public class CameraController : MonoBehaviour
 		float tmp = _speed;
 		// _speed is changed only while the TargetPos setter computes the velocity, and then
 		// restored.
-		_speed = ratio > 0f ? _speed / ratio : _speed;
+		_speed = ratio > 1f ? _speed / ratio : _speed;
 		_bCutSceneMove = true;
 		// _bCutSceneMove must be set before the setter so the vertical velocity is kept.
 		TargetPos = target;
@@ -379,7 +380,7 @@ public class CameraController : MonoBehaviour
 		float ratio = distance < 12f ? 12f - distance : 0f;
 		ratio = ratio >= 4f ? 4f : ratio;
 		float tmp = _speed;
-		_speed = ratio > 0f ? _speed / ratio : _speed;
+		_speed = ratio > 1f ? _speed / ratio : _speed;
 		_bCutSceneMove = true;
 		TargetTransform = target;
 		_speed = tmp;

@@ -64,7 +64,7 @@ public static class DirDefs
 		{
 			if ((dir2 == CharDir.kEast) || (dir2 == CharDir.kWest)) { return true; }
 		}
-		else
+		else if ((dir1 == CharDir.kEast) || (dir1 == CharDir.kWest))
 		{
 			if ((dir2 == CharDir.kNorth) || (dir2 == CharDir.kSouth)) { return true; }
 		}

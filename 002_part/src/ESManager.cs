@@ -105,7 +105,7 @@ public class ESManager : ManagerBase
 	
 	private void Cleanup()
 	{
-		_cutScenes.OnDestroy();
+		if (_cutScenes != null) _cutScenes.OnDestroy();
 		_cutScenes = null;
 		
 		CharCon.Instance.Clear();

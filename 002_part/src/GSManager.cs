@@ -65,8 +65,11 @@ public class GSManager : ManagerBase
     void OnApplicationQuit()
     {
         // Progress is saved before Cleanup, which clears _battle.
-        _battle.SaveContinue();
-        Cleanup();
+        if (_battle != null)
+        {
+            _battle.SaveContinue();
+            Cleanup();
+        }
         MapController.Instance.Destroy();
         MapSideController.Instance.Destroy();
     }
@@ -74,7 +77,7 @@ public class GSManager : ManagerBase
     {
         if (bPasued)
         {
-            _battle.SaveContinue();
+            if (_battle != null) _battle.SaveContinue();
         }
         else
         {
@@ -107,7 +110,7 @@ public class GSManager : ManagerBase
     void OnUpdateLoadBattle()
     {
         StringReader stringReader = AppHelper.StringReaderFromTextAsset("Games/" + ImmortalCon.NextStageName);
-        if (stringReader == null) { AppHelper.Quit(); return; }
+        if (stringReader == null) { AppHelper.Quit(); OnUpdate = null; return; }
 
         //マップ読み込み
         if (!AppHelper.DoesHaveMoreData(stringReader, "GSManager::mapPath")) { AppHelper.Quit(); OnUpdate = null; stringReader.Close(); return; }

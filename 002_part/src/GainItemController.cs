@@ -74,9 +74,9 @@ public class GainItemController : SlidingController
 			
 			for (int i = 0; i < _abilities.Length; i++)
 			{
-				// For example a current value of 12 with a change of 3 reads "12(+3)"; positive
-				// changes are red.
-				_abilities[i].text = unit.GetCurrentAbility(i) + "(+" + item.Change[i] + ")";
+				// For example a current value of 12 with a change of 3 reads "12(+3)", and of -3
+				// "12(-3)"; positive changes are red.
+				_abilities[i].text = unit.GetCurrentAbility(i) + "(" + (item.Change[i] < 0 ? "" : "+") + item.Change[i] + ")";
 				_abilities[i].color = (item.Change[i] > 0) ? Color.red : Color.black;
 			}
 			

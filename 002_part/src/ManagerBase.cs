@@ -36,7 +36,7 @@ public class ManagerBase : MonoBehaviour
 		}
 		else
 		{
-			if (Input.GetKey(KeyCode.Escape))
+			if (Input.GetKeyDown(KeyCode.Escape))
 			{
 				Time.timeScale = 0f;
 

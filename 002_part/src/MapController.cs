@@ -91,9 +91,9 @@ public class MapController : MonoBehaviour
 		}
 		_obstacles.Clear();
 		
-		// The path is recorded before parsing, so after a failed load the same path is treated as
-		// already loaded.
-		_currentMapPath = resourcePath;
+		// The path is cleared before parsing and recorded only once the map is built, so a failed
+		// load is read again.
+		_currentMapPath = string.Empty;
 		StringReader reader = AppHelper.StringReaderFromTextAsset(resourcePath);
 		if (reader == null) { Debug.Log("Failed: reader = AppHelper.StringReaderFromTextAsset(" + resourcePath + ")"); return false; }
 		if (!AppHelper.DoesHaveMoreData(reader, "MapController::_width")) { return false; }
@@ -200,6 +200,7 @@ public class MapController : MonoBehaviour
 			}
 		}
 
+		_currentMapPath = resourcePath;
 		return MapSideController.Instance.CreateSideMesh();
 	}
 	
@@ -231,7 +232,7 @@ public class MapController : MonoBehaviour
 			DestroyImmediate(_filter.sharedMesh);
 			_filter.sharedMesh = null;
 		}
-		_renderer.material.mainTexture = null;
+		_renderer.sharedMaterial.mainTexture = null;
 		_currentMapPath = string.Empty;
 		if (_obstacles != null)
 		{

@@ -279,6 +279,7 @@ public class PlayerTurn : UnitTurn
 					
 					// Counter data is worked out before the info panel is shown, because the panel
 					// is given _bCounter.
+					_skillTarget = enemy;
 					CheckEnemyCounter(enemy);
 					BattleInfoController.Instance.Show(true, _turnUnit, enemy, _field.GetAttackRange(x, y), true, _bCounter);
 					BattleInfoController.Instance.OnSkillChangedCallback = OnSkillChanged;

@@ -77,7 +77,7 @@ public class RandomPrefabGenerator : MonoBehaviour {
 				_bRotationDecided = true;
 			}
 			
-			GameObject obj = Instantiate(_prefabs[Mathf.FloorToInt(Random.value * _prefabs.Length)],
+			GameObject obj = Instantiate(_prefabs[Random.Range(0, _prefabs.Length)],
 				createPos, _rotation) as GameObject;
 			if(_isLocal)
 				obj.transform.parent = _transform;

@@ -214,8 +214,8 @@ public static class SkillHelper
 	{
 		int stimulation = target.Stimulation;
 		int kind = -1;
-		// Purity is judged on effect 0, but the heal check uses the given effect index.
-		if( IsPureAttackable( skill ) )
+		// Purity and the heal check are both judged on the given effect index.
+		if( IsPureAttackable( skill, effectIndex ) )
 			kind = 1;
 		else if( skill.Effects[effectIndex].Kind == SkillEffect.Category.kHeal )
 			kind = 0;

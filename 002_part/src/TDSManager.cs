@@ -112,6 +112,7 @@ public class TDSManager: ManagerBase {
 		StringReader sr = AppHelper.StringReaderFromTextAsset( "Games/" + ImmortalCon.NextStageName );
 		if ( sr == null ) {
 			AppHelper.Quit();
+			OnUpdate = null;
 			return;
 		}
 		
@@ -275,6 +276,7 @@ public class TDSManager: ManagerBase {
 		
 		if ( !AccessoryCon.Instance.LoadAllResources() ) {
 			AppHelper.Quit();
+			OnUpdate = null;
 			return;
 		}
 		

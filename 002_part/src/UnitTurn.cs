@@ -454,7 +454,7 @@ public class UnitTurn {
 			// A further effect chains only if the main target was not evaded and its probability
 			// roll passes.
 			if (_currentSkillEffect < _selectedSkill.Effects.Length - 1 && !_skillTarget.IsEvaded
-				&& Random.Range(0, 100) <= _selectedSkill.Effects[_currentSkillEffect + 1].Probability) {
+				&& Random.Range(0, 100) < _selectedSkill.Effects[_currentSkillEffect + 1].Probability) {
 				_currentSkillEffect ++;
 				OnUpdateInternal = OnUpdateReadyForFight;
 			} else {

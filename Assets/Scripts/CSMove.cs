@@ -15,14 +15,14 @@ public class CSMove : CSPos {
 	private void SetMove(bool bSkip) {
 		// +0.5 targets the square's centre; the height is kept so only the ground plane direction
 		// is used.
-		Vector3 vector = new Vector3(_pos.x + 0.5F, 0, _pos.y + 0.5F);
-		vector.y = _controller.Transform.position.y;
+		Vector3 lookAtPos = new Vector3(_pos.x + 0.5F, 0, _pos.y + 0.5F);
+		lookAtPos.y = _controller.Transform.position.y;
 		if (bSkip) {
 			// Skipping turns and places the unit instantly with no walk animation.
-			_controller.ChangeDirImmediately(vector);
+			_controller.ChangeDirImmediately(lookAtPos);
 			_controller.Move(_pos.x, _pos.y);
 		} else {
-			_controller.ChangeDir(vector);
+			_controller.ChangeDir(lookAtPos);
 			_controller.SetTargetPos(new Vector3(_pos.x + 0.5F, 0, _pos.y + 0.5F), _bRun, _speed);
 		}
 		if (!bSkip) {

@@ -68,7 +68,7 @@ public class GainItemController : SlidingController
 			// Second title texture is for armor, the first for any other category.
 			_title.texture = (item.ItemCategory == DefItem.Category.kArmor) ? _titleTextures[1] : _titleTextures[0];
 			_icon.texture = AppHelper.GetEquipmentIcon(item.IconIndex);
-			_face.texture = (Texture)unit.DefChar.SmallFace;
+			_face.texture = unit.DefChar.SmallFace;
 			_name.text = unit.DefChar.Name;
 			_equipmentName.text = item.Name;
 			

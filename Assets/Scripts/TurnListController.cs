@@ -86,7 +86,7 @@ public class TurnListController : MonoBehaviour
 				if (_enabled[i].Identifier == sequence[j])
 				{
 					_enabled[i].Move(j, max);
-					existingIndices |= (1 << (j & 31));
+					existingIndices |= (1 << j);
 					break;
 				}
 			}

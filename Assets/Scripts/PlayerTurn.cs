@@ -709,7 +709,7 @@ public class PlayerTurn : UnitTurn
 				// may forbid a counter.
 				if (enemy != null)
 				{
-					CheckEnemyCounter(_skillTarget as Enemy);		// 반격하는지 여부는 여기서 처리.
+					CheckEnemyCounter(enemy);		// 반격하는지 여부는 여기서 처리.
 				}
 				CameraController.Instance.TargetPos = _turnUnit.ArmedVehicleController.Transform.position;
 				OnUpdateInternal = OnUpdateFocusing;

@@ -241,11 +241,11 @@ public class CSManager : ManagerBase
 		// Any ObstacleShader value other than 0 selects material set 2.
 		if (GameSettings.ObstacleShader == 0)
 		{
-			MapController.Instance.ChangeObstacleMaterialsAll(0);
+			MapController.Instance.ChangeObstacleMaterialsAll((int)eObstacleMaterial.ALPHA);
 		}
 		else
 		{
-			MapController.Instance.ChangeObstacleMaterialsAll(2);
+			MapController.Instance.ChangeObstacleMaterialsAll((int)eObstacleMaterial.IGNORE_DEPTH);
 		}
 
 

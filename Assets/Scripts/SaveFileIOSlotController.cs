@@ -53,17 +53,17 @@ public class SaveFileIOSlotController : GUITextureButtonController
 	public void Initialize(int pos)
 	{
 		Rect rect = _button.pixelInset;
-		Vector2 value = new Vector2(rect.x, rect.y - pos * _height);
+		Vector2 newPos = new Vector2(rect.x, rect.y - pos * _height);
 
 		Vector2 ofs = _stageName.pixelOffset;
-		ofs.y = ofs.y - rect.y + value.y;
+		ofs.y = ofs.y - rect.y + newPos.y;
 		_stageName.pixelOffset = ofs;
 
 		ofs = _dateTime.pixelOffset;
-		ofs.y = ofs.y - rect.y + value.y;
+		ofs.y = ofs.y - rect.y + newPos.y;
 		_dateTime.pixelOffset = ofs;
 
-		rect.y = value.y;
+		rect.y = newPos.y;
 		_button.pixelInset = rect;
 	}
 	

@@ -37,7 +37,7 @@ public abstract class UnitInfo : CharInfo
         public DirDefs.CharDir dir;
 
         //##########################################################################
-        public void Copy(UnitInfo.UnitStatus status)
+        public void Copy(UnitStatus status)
         {
             level = status.level;
             exp = status.exp;
@@ -116,13 +116,13 @@ public abstract class UnitInfo : CharInfo
     private bool _bEvaded = false;
     private bool _bCriticalPlayed = false;
     private bool _bMissPlayed = false;
-    private UnitInfo.AISelector _aiSelector = null;
+    private AISelector _aiSelector = null;
 
     protected ArmedVehicleController _armedVehicleController = null;
     protected DefSkilledChar _defSkillChar = null;
 
-    protected UnitInfo.UnitStatus _currentStatus;
-    protected UnitInfo.UnitStatus _statusBackup;
+    protected UnitStatus _currentStatus;
+    protected UnitStatus _statusBackup;
 
     //##########################################################################
     protected UnitInfo()
@@ -274,7 +274,7 @@ public abstract class UnitInfo : CharInfo
         }
     }
 
-    public UnitInfo.AISelector AISel
+    public AISelector AISel
     {
         get {
             return _aiSelector;
@@ -293,7 +293,7 @@ public abstract class UnitInfo : CharInfo
             return false;
         }
 
-        _aiSelector = new UnitInfo.AISelector();
+        _aiSelector = new AISelector();
         if (_aiSelector == null) {
             Debug.Log("Failed: _aiSelector = new AISelector()");
             return false;
@@ -352,13 +352,13 @@ public abstract class UnitInfo : CharInfo
     //##########################################################################
     public void ChangeHP(int change)
     {
-        this.SetHP((_currentStatus.hp + change));
+        this.SetHP(_currentStatus.hp + change);
     }
 
     //##########################################################################
     public void ChangeMana(int change)
     {
-        this.SetMana((_currentStatus.mana + change));
+        this.SetMana(_currentStatus.mana + change);
     }
 
     //##########################################################################

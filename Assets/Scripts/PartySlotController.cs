@@ -65,29 +65,29 @@ public class PartySlotController : MonoBehaviour
     /// </summary>
     public void Initialize(int index, int horzGap, int vertGap)
     {
-        float vertRatio = index < 6 ? 0 : -vertGap;
+        float vertOffset = index < 6 ? 0 : -vertGap;
         index %= 6;
     
         Rect r = _back.pixelInset;
         // Offsets are added to the inspector-set positions, so this must run once per slot.
         r.x += index * horzGap;
-        r.y += vertRatio;
+        r.y += vertOffset;
         _back.pixelInset = r;
     
         r = _face.pixelInset;
         r.x += index * horzGap;
-        r.y += vertRatio;
+        r.y += vertOffset;
         _face.pixelInset = r;
     
         r = _faceCover.pixelInset;
         r.x += index * horzGap;
-        r.y += vertRatio;
+        r.y += vertOffset;
         _faceCover.pixelInset = r;
     
         _level.pixelOffset = new Vector2(_level.pixelOffset.x + index*horzGap,
-                                         _level.pixelOffset.y + vertRatio);
+                                         _level.pixelOffset.y + vertOffset);
         _exp.pixelOffset = new Vector2(_exp.pixelOffset.x + index*horzGap,
-                                       _exp.pixelOffset.y + vertRatio);
+                                       _exp.pixelOffset.y + vertOffset);
     
         _faceCover.enabled = false;
         _level.font = ControlTower.Instance.NumFonts[2];

@@ -74,19 +74,19 @@ public class GUITextureGaugeController : MonoBehaviour {
 		_target = Mathf.Clamp(target, 0, _max);
 	}
 
-	public void SetImmediately(int val)
+	public void SetImmediately(int value)
 	{
-		val = Mathf.Clamp(val, 0, _max);
-		_current = val;
-		_target = val;
+		value = Mathf.Clamp(value, 0, _max);
+		_current = value;
+		_target = value;
 		SetBarPixelInsert();
 	}
 
-	public void SetImmediately(int val, int max)
+	public void SetImmediately(int value, int max)
 	{
-		// max must be set before clamping, otherwise val is clamped against the old max.
+		// max must be set before clamping, otherwise value is clamped against the old max.
 		_max = max;
-		SetImmediately(val);
+		SetImmediately(value);
 	}
 
 	public void ChangePos(int x, int y)

@@ -55,8 +55,8 @@ public class VehicleController : MonoBehaviour
 			return;
 		}
 		
-		string app=Application.loadedLevelName;
-		if(app!="Deploy" && app!="TutorialDeploy")
+		string levelName=Application.loadedLevelName;
+		if(levelName!="Deploy" && levelName!="TutorialDeploy")
 		{
 #if true
 			GameObject go = Instantiate(AppHelper.GetSundries("Shadow")) as GameObject;

@@ -57,7 +57,7 @@ public class GUITextureSwitchController : MonoBehaviour
 		Rect rt = _disabled.GetScreenRect();
 		// The disabled texture's screen area is split into equal columns; with 3 options over 300
 		// pixels each column is 100 wide.
-		float w = rt.width / (float)_buttons.Length;
+		float w = rt.width / _buttons.Length;
 		for (int i = 0; i < _rects.Length; i++)
 		{
 			_rects[i] = new Rect(rt.x + i * w, rt.y, w, rt.height);

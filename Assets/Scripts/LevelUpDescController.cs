@@ -35,7 +35,7 @@ public class LevelUpDescController : MonoBehaviour
 	{
 		_level.text = unit.Level.ToString();
 		_name.text = unit.DefChar.Name;
-		_face.texture = (Texture)unit.DefChar.SmallFace;
+		_face.texture = unit.DefChar.SmallFace;
 		for (int i = 0; i < _abilities.Length; i++)
 		{
 			// Assumes a Player; another UnitInfo would give null here.

@@ -180,7 +180,7 @@ public class MapController : MonoBehaviour
 			GameObject prefab = Resources.Load(objectPath) as GameObject;
 			if (prefab != null)
 			{
-				GameObject go = Instantiate(prefab, GetObjectPosition(x, y, w, h), Quaternion.Euler(0f, (float)rot, 0f)) as GameObject;
+				GameObject go = Instantiate(prefab, GetObjectPosition(x, y, w, h), Quaternion.Euler(0f, rot, 0f)) as GameObject;
 				if (go != null)
 				{
 					int endY = y + h;

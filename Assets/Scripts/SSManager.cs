@@ -203,22 +203,22 @@ public class SSManager : ManagerBase
 			// Cleared first, so a continue file that fails a check below is read once and the title
 			// fades back in.
 			OnUpdate = null;
-			int flag;
+			int saveFlag;
 			if ( TitleController.Instance.ContinueFileName == "ContinueDeploy.dat" )
 			{
-				SaveLoadHelper.Load( TitleController.Instance.ContinueFileName, true, out flag );
+				SaveLoadHelper.Load( TitleController.Instance.ContinueFileName, true, out saveFlag );
 				
 				Application.LoadLevel( "Deploy" );
 			}
 			else if ( TitleController.Instance.ContinueFileName == "ContinueCutScene.dat" )
 			{
-				SaveLoadHelper.Load( TitleController.Instance.ContinueFileName, true, out flag );
+				SaveLoadHelper.Load( TitleController.Instance.ContinueFileName, true, out saveFlag );
 				
 				Application.LoadLevel( "CutScene" );
 			}
 			else if ( TitleController.Instance.ContinueFileName == "ContinueEndingScene.dat" )
 			{
-				SaveLoadHelper.Load( TitleController.Instance.ContinueFileName, true, out flag );
+				SaveLoadHelper.Load( TitleController.Instance.ContinueFileName, true, out saveFlag );
 				
 				Application.LoadLevel( "EndingScene" );
 			}

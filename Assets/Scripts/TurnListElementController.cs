@@ -68,7 +68,6 @@ public class TurnListElementController : MonoBehaviour
 	void Update()
 	{
 		bool bUpdate = false;
-		float valocity = _valocity;
 		// X and Y
 		for(int i = 0; i < 2; i++)
 		{
@@ -78,7 +77,7 @@ public class TurnListElementController : MonoBehaviour
 				// In case current is larger
 				if(_current[i] < _target[i])
 				{
-					_current[i] += valocity * Time.deltaTime;
+					_current[i] += _valocity * Time.deltaTime;
 					// Clamp so a large frame time cannot overshoot the target and bounce around
 					// it.
 					_current[i] = _current[i] > _target[i] ? _target[i] : _current[i];
@@ -86,7 +85,7 @@ public class TurnListElementController : MonoBehaviour
 				// In case target is larger
 				else if(_current[i] > _target[i])
 				{
-					_current[i] -= valocity * Time.deltaTime;
+					_current[i] -= _valocity * Time.deltaTime;
 					_current[i] = _current[i] < _target[i] ? _target[i] : _current[i];
 				}
 				

@@ -124,7 +124,7 @@ public class AllSkillListController : MonoBehaviour
 
         _elementCon.Transform.position = Vector3.zero;
         // Row height as a fraction of camera height; rows stack downward by this step.
-        float camLimit = _skillListElementHeight / _camera.Height;
+        float lineSpacing = _skillListElementHeight / _camera.Height;
         float y = 0;
         int index = 0;
         foreach (DefSkilledChar.DefSkillRef skillRef in unit.DefSkilledChar.Skills)
@@ -135,13 +135,13 @@ public class AllSkillListController : MonoBehaviour
             {
                 AddSkill(skillRef, unit, index, y);
                 index++;
-                y -= camLimit;
+                y -= lineSpacing;
             }
         }
 
         // Scroll range is total list height minus one view. With rows of 0.25 and 6 rows the range
         // is 0.5; 4 or fewer rows gives 0, which hides the scroll box.
-        _scrollLimit = index * camLimit - 1;
+        _scrollLimit = index * lineSpacing - 1;
         _scrollLimit = (_scrollLimit > 0) ? _scrollLimit : 0;
 
         _scrollBox.enabled = (_scrollLimit > 0) ? true : false;

@@ -44,10 +44,10 @@ public class SkillListElementController : MonoBehaviour
 		_skillName.font = ControlTower.Instance.Fonts[3];
 		_desc.GUIText.font = ControlTower.Instance.Fonts[3];
 
-		_power.font = ControlTower.Instance.NumFonts[2];
-		_range.font = ControlTower.Instance.NumFonts[2];
-		_effectRange.font = ControlTower.Instance.NumFonts[2];
-		_mana.font = ControlTower.Instance.NumFonts[2];
+		_power.font = ControlTower.Instance.NumFonts[(int)ControlTower.FontSize.kFontSS];
+		_range.font = ControlTower.Instance.NumFonts[(int)ControlTower.FontSize.kFontSS];
+		_effectRange.font = ControlTower.Instance.NumFonts[(int)ControlTower.FontSize.kFontSS];
+		_mana.font = ControlTower.Instance.NumFonts[(int)ControlTower.FontSize.kFontSS];
 	}
 
 	public void Set(DefSkilledChar.DefSkillRef skillRef, UnitInfo unit)

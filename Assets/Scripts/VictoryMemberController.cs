@@ -17,9 +17,9 @@ public class VictoryMemberController : MonoBehaviour
 	void Start ()
 	{
 		// Apply font
-		_name.font = ControlTower.Instance.Fonts[2];
-		_levelUp.font = ControlTower.Instance.Fonts[2];
-		_expUp.font = ControlTower.Instance.Fonts[2];
+		_name.font = ControlTower.Instance.Fonts[(int)ControlTower.FontSize.kFontSS];
+		_levelUp.font = ControlTower.Instance.Fonts[(int)ControlTower.FontSize.kFontSS];
+		_expUp.font = ControlTower.Instance.Fonts[(int)ControlTower.FontSize.kFontSS];
 	}
 	
 	// None(Enable = false)

@@ -71,8 +71,8 @@ public class EnemyTurn : UnitTurn
         Vector2 pos = new Vector2(_turnUnit.PosX, _turnUnit.PosY);
         foreach (var player in _players)
         {
-            Vector2 pos1 = new Vector2(player.PosX, player.PosY);
-            float dist = (pos - pos1).sqrMagnitude;
+            Vector2 playerPos = new Vector2(player.PosX, player.PosY);
+            float dist = (pos - playerPos).sqrMagnitude;
             if (dist < minDist)
             {
                 nearestPlayer = player;
@@ -91,8 +91,8 @@ public class EnemyTurn : UnitTurn
         {
             if (enemy != me)
             {
-                Vector2 pos1 = new Vector2(enemy.PosX, enemy.PosY);
-                float dist = (pos - pos1).sqrMagnitude;
+                Vector2 enemyPos = new Vector2(enemy.PosX, enemy.PosY);
+                float dist = (pos - enemyPos).sqrMagnitude;
                 if (dist < minDist)
                 {
                     nearestEnemy = enemy;
@@ -160,75 +160,67 @@ public class EnemyTurn : UnitTurn
 
     private int CountPlayersInCircularRange(int x, int y, Skill skill)
     {
-        int num = 0;
+        int count = 0;
         // Walks diamond rings from EnabledRange down to DisabledRange + 1, so tiles at
         // DisabledRange or closer are never counted. Each ring of radius r visits 4r tiles by
         // stepping y from r down to -r+1 and back while x steps sideways by one.
         for (int i = skill.EnabledRange; i > skill.DisabledRange; i--)
         {
-            int j = i;
-            int num2 = 0;
-            int k = j;
-            // After this loop k equals -j, which is where the second half of the ring starts.
-            for (; k > -j; k--)
+            int k = i;
+            // After this loop k equals -i, which is where the second half of the ring starts.
+            for (; k > -i; k--)
             {
-                int num3 = x + num2;
-                int num4 = y + k;
-                if (num3 >= 0 && num3 < _field.MapWidth && num4 >= 0 && num4 < _field.MapHeight && _field.IsPlayer(num3, num4))
+                int tileY = y + k;
+                if (x >= 0 && x < _field.MapWidth && tileY >= 0 && tileY < _field.MapHeight && _field.IsPlayer(x, tileY))
                 {
-                    num++;
+                    count++;
                 }
                 // The ring walk moves the x argument itself, not a copy. After a full ring the
                 // steps cancel, so x is back at its start before the next ring begins; changing
                 // the step rule would shift every later ring.
                 x += ((k > 0) ? -1 : 1);
             }
-            for (; k < j; k++)
+            for (; k < i; k++)
             {
-                int num3 = x + num2;
-                int num4 = y + k;
-                if (num3 >= 0 && num3 < _field.MapWidth && num4 >= 0 && num4 < _field.MapHeight && _field.IsPlayer(num3, num4))
+                int tileY = y + k;
+                if (x >= 0 && x < _field.MapWidth && tileY >= 0 && tileY < _field.MapHeight && _field.IsPlayer(x, tileY))
                 {
-                    num++;
+                    count++;
                 }
                 x += ((k < 0) ? 1 : -1);
             }
         }
-        return num;
+        return count;
     }
 
     private int CountPlayersInRange(int x, int y, int range)
     {
-        int num = 0;
+        int count = 0;
         // Same diamond ring walk as CountPlayersInCircularRange, but for radii range down to 1, so
         // the centre tile is never counted.
         for (int i = range; i > 0; i--)
         {
-            int j = i;
-            int num2 = 0;
-            int k = j;
-            for (; k > -j; k--)
+            int k = i;
+            for (; k > -i; k--)
             {
-                int num3 = x + num2;
-                int num4 = y + k;
-                if (num3 >= 0 && num3 < _field.MapWidth && num4 >= 0 && num4 < _field.MapHeight && _field.IsPlayer(num3, num4))
+                int tileY = y + k;
+                if (x >= 0 && x < _field.MapWidth && tileY >= 0 && tileY < _field.MapHeight && _field.IsPlayer(x, tileY))
                 {
-                    num++;
+                    count++;
                 }
                 x += ((k > 0) ? -1 : 1);
             }
-            for (; k < j; k++)
+            for (; k < i; k++)
             {
-                int num3 = x + num2;
-                int num4 = y + k;
-                if (num3 >= 0 && num3 < _field.MapWidth && num4 >= 0 && num4 < _field.MapHeight && _field.IsPlayer(num3, num4))
+                int tileY = y + k;
+                if (x >= 0 && x < _field.MapWidth && tileY >= 0 && tileY < _field.MapHeight && _field.IsPlayer(x, tileY))
                 {
-                    num++;
+                    count++;
                 }
                 x += ((k < 0) ? 1 : -1);
             }
         }
-        return num;
+        return count;
     }
 
     private int CountPlayersInRange(Player p, Skill skill)
@@ -243,16 +235,16 @@ public class EnemyTurn : UnitTurn
         // Example: player 75, this unit 35 gives 20 + 40/10 = 24, so the player must hold a
         // SequenceValue of 24 or more. Integer division truncates toward zero, so a lead of 9 adds
         // nothing and a deficit of 9 takes nothing away.
-        int num = 20 + (p.GetCurrentAbility(Ability.Kind.kQuickness) - _turnUnit.GetCurrentAbility(Ability.Kind.kQuickness)) / 10;
-        if (p.SequenceValue >= num)
+        int counterThreshold = 20 + (p.GetCurrentAbility(Ability.Kind.kQuickness) - _turnUnit.GetCurrentAbility(Ability.Kind.kQuickness)) / 10;
+        if (p.SequenceValue >= counterThreshold)
         {
             // The player's counter always uses the first skill slot.
             counterPercentage = SkillHelper.GetCounterPercentage(p.DefSkilledChar.Skills[0].Skill, p, _turnUnit, dir);
         }
-        int percentage = SkillHelper.GetPercentage(skill, _turnUnit, p, 1, false, p.SequenceValue >= num, dir);
+        int percentage = SkillHelper.GetPercentage(skill, _turnUnit, p, 1, false, p.SequenceValue >= counterThreshold, dir);
         int attackPoint = SkillHelper.GetAttackPoint(skill, _turnUnit, p, 0);
-        int num2 = ((counterPercentage != 0) ? SkillHelper.GetAttackPoint(p.DefSkilledChar.Skills[0].Skill, p, _turnUnit, 0) : 0);
-        float num3 = 0f;
+        int counterAttackPoint = ((counterPercentage != 0) ? SkillHelper.GetAttackPoint(p.DefSkilledChar.Skills[0].Skill, p, _turnUnit, 0) : 0);
+        float value = 0f;
         if (skill.IsMassEffect)
         {
             if (!(skill.Effects[0] is SkillEffectCircularAttack))
@@ -260,34 +252,34 @@ public class EnemyTurn : UnitTurn
                 // Area skills are scored as expected damage times the number of players the blast
                 // would cover, with no counter penalty. Example: 40 attack at 75% hitting 3
                 // players gives 40 * 75 * 0.01 * 3 = 90.
-                num3 = (float)(attackPoint * percentage) * 0.01f * (float)CountPlayersInRange(p, skill);
+                value = attackPoint * percentage * 0.01f * CountPlayersInRange(p, skill);
             }
             else
             {
                 // Circular attacks are centred on the attacker, so the count uses the standing
                 // tile, not the target's tile.
-                num3 = (float)(attackPoint * percentage) * 0.01f * (float)CountPlayersInCircularRange(x, y, skill);
+                value = attackPoint * percentage * 0.01f * CountPlayersInCircularRange(x, y, skill);
             }
         }
         else
         {
             // Single-target melee value is expected damage dealt minus expected counter damage
             // taken. Example: 50 attack at 80% with a counter of 30 at 40% gives 40 - 12 = 28.
-            num3 = (float)(attackPoint * percentage) * 0.01f - (float)(num2 * counterPercentage) * 0.01f;
+            value = attackPoint * percentage * 0.01f - counterAttackPoint * counterPercentage * 0.01f;
         }
         // Each passable side of the target is scored in turn and only the best one is kept.
         // NegativeInfinity marks a cleared selection, so the first side scored always wins.
         if (p.AISel.value != float.NegativeInfinity)
         {
-            if (p.AISel.value < num3)
+            if (p.AISel.value < value)
             {
-                p.AISel.value = num3;
+                p.AISel.value = value;
                 p.AISel.pos = new Position(x, y);
             }
         }
         else
         {
-            p.AISel.value = num3;
+            p.AISel.value = value;
             p.AISel.pos = new Position(x, y);
         }
     }
@@ -301,32 +293,28 @@ public class EnemyTurn : UnitTurn
         // are skipped.
         for (int i = skill.EnabledRange; i > skill.DisabledRange; i--)
         {
-            int j = i;
-            int num = 0;
-            int k = j;
-            for (; k > -j; k--)
+            int k = i;
+            for (; k > -i; k--)
             {
-                int num2 = posX + num;
-                int num3 = posY + k;
+                int tileY = posY + k;
                 // The unit's own tile counts as a candidate even though it is occupied. When
                 // bCheckNeighbor is set, tiles next to a player are rejected so the unit keeps its
                 // distance.
-                if (num2 >= 0 && num2 < _field.MapWidth && num3 >= 0 && num3 < _field.MapHeight && (IsMovable(num2, num3, bRange) || IsCurrentPos(num2, num3)) && (!bCheckNeighbor || !DoesHavePlayerNeighbor(num2, num3)))
+                if (posX >= 0 && posX < _field.MapWidth && tileY >= 0 && tileY < _field.MapHeight && (IsMovable(posX, tileY, bRange) || IsCurrentPos(posX, tileY)) && (!bCheckNeighbor || !DoesHavePlayerNeighbor(posX, tileY)))
                 {
                     // Only the position is written here; callers set AISel.skill and value after a
                     // hit.
-                    unit.AISel.pos = new Position(num2, num3);
+                    unit.AISel.pos = new Position(posX, tileY);
                     return true;
                 }
                 posX += ((k > 0) ? -1 : 1);
             }
-            for (; k < j; k++)
+            for (; k < i; k++)
             {
-                int num2 = posX + num;
-                int num3 = posY + k;
-                if (num2 >= 0 && num2 < _field.MapWidth && num3 >= 0 && num3 < _field.MapHeight && (IsMovable(num2, num3, bRange) || IsCurrentPos(num2, num3)) && (!bCheckNeighbor || !DoesHavePlayerNeighbor(num2, num3)))
+                int tileY = posY + k;
+                if (posX >= 0 && posX < _field.MapWidth && tileY >= 0 && tileY < _field.MapHeight && (IsMovable(posX, tileY, bRange) || IsCurrentPos(posX, tileY)) && (!bCheckNeighbor || !DoesHavePlayerNeighbor(posX, tileY)))
                 {
-                    unit.AISel.pos = new Position(num2, num3);
+                    unit.AISel.pos = new Position(posX, tileY);
                     return true;
                 }
                 posX += ((k < 0) ? 1 : -1);
@@ -376,8 +364,8 @@ public class EnemyTurn : UnitTurn
                 p.AISel.skill = _turnUnit.DefSkilledChar.Skills[i].Skill;
                 int attackPoint = SkillHelper.GetAttackPoint(_turnUnit.DefSkilledChar.Skills[i].Skill, _turnUnit, p, 0);
                 int percentage = SkillHelper.GetPercentage(_turnUnit.DefSkilledChar.Skills[i].Skill, _turnUnit, p, 2, false, false);
-                int num = (_turnUnit.DefSkilledChar.Skills[i].Skill.IsMassEffect ? CountPlayersInRange(p, _turnUnit.DefSkilledChar.Skills[i].Skill) : 1);
-                p.AISel.value = (float)(attackPoint * percentage) * 0.01f * (float)num;
+                int targetCount = (_turnUnit.DefSkilledChar.Skills[i].Skill.IsMassEffect ? CountPlayersInRange(p, _turnUnit.DefSkilledChar.Skills[i].Skill) : 1);
+                p.AISel.value = attackPoint * percentage * 0.01f * targetCount;
                 break;
             }
         }
@@ -407,20 +395,20 @@ public class EnemyTurn : UnitTurn
             }
             if (FindRangeSkillPos(p, _turnUnit.DefSkilledChar.Skills[i].Skill, bRange, bCheckNeighbor))
             {
-                int num = (_turnUnit.DefSkilledChar.Skills[i].Skill.IsMassEffect ? CountPlayersInRange(p, _turnUnit.DefSkilledChar.Skills[i].Skill) : 1);
-                bool flag = false;
+                int targetCount = (_turnUnit.DefSkilledChar.Skills[i].Skill.IsMassEffect ? CountPlayersInRange(p, _turnUnit.DefSkilledChar.Skills[i].Skill) : 1);
+                bool bInfection = false;
                 SkillEffect[] effects = _turnUnit.DefSkilledChar.Skills[i].Skill.Effects;
                 foreach (SkillEffect skillEffect in effects)
                 {
                     if (skillEffect.Kind == SkillEffect.Category.kInfection)
                     {
-                        flag = true;
+                        bInfection = true;
                         break;
                     }
                 }
                 // Infection or curse on a target that already has it is skipped, and the next
                 // lower slot is tried.
-                if (flag && p.IsInfected)
+                if (bInfection && p.IsInfected)
                 {
                     continue;
                 }
@@ -434,7 +422,7 @@ public class EnemyTurn : UnitTurn
                 p.AISel.skill = _turnUnit.DefSkilledChar.Skills[i].Skill;
                 int attackPoint = SkillHelper.GetAttackPoint(_turnUnit.DefSkilledChar.Skills[i].Skill, _turnUnit, p, 0);
                 int percentage = SkillHelper.GetPercentage(_turnUnit.DefSkilledChar.Skills[i].Skill, _turnUnit, p, 2, false, false);
-                p.AISel.value = (float)(attackPoint * percentage) * 0.01f * (float)num;
+                p.AISel.value = attackPoint * percentage * 0.01f * targetCount;
                 break;
             }
         }
@@ -450,7 +438,7 @@ public class EnemyTurn : UnitTurn
                 // the most wounded ally wins. Example: max 200 and HP 150 gives a threshold of 160
                 // and a value of 50. At 80% or above only cure skills count, with a flat value of
                 // 1.
-                if (e.HP <= (int)((float)e.GetCurrentAbility(Ability.Kind.kHitPoint) * 0.8f))
+                if (e.HP <= (int)(e.GetCurrentAbility(Ability.Kind.kHitPoint) * 0.8f))
                 {
                     if (_turnUnit.DefSkilledChar.Skills[i].Skill.Effects[0].Kind == SkillEffect.Category.kHeal && FindRangeSkillPos(e, _turnUnit.DefSkilledChar.Skills[i].Skill, bRange, bCheckNeighbor))
                     {
@@ -486,18 +474,18 @@ public class EnemyTurn : UnitTurn
             }
             else if (FindRangeSkillPos(p, _turnUnit.DefSkilledChar.Skills[i].Skill, bRange, bCheckNeighbor))
             {
-                int num = (_turnUnit.DefSkilledChar.Skills[i].Skill.IsMassEffect ? CountPlayersInRange(p, _turnUnit.DefSkilledChar.Skills[i].Skill) : 1);
-                bool flag = false;
+                int targetCount = (_turnUnit.DefSkilledChar.Skills[i].Skill.IsMassEffect ? CountPlayersInRange(p, _turnUnit.DefSkilledChar.Skills[i].Skill) : 1);
+                bool bInfection = false;
                 SkillEffect[] effects = _turnUnit.DefSkilledChar.Skills[i].Skill.Effects;
                 foreach (SkillEffect skillEffect in effects)
                 {
                     if (skillEffect.Kind == SkillEffect.Category.kInfection)
                     {
-                        flag = true;
+                        bInfection = true;
                         break;
                     }
                 }
-                if (flag && p.IsInfected)
+                if (bInfection && p.IsInfected)
                 {
                     continue;
                 }
@@ -511,7 +499,7 @@ public class EnemyTurn : UnitTurn
                 p.AISel.skill = _turnUnit.DefSkilledChar.Skills[i].Skill;
                 int attackPoint = SkillHelper.GetAttackPoint(_turnUnit.DefSkilledChar.Skills[i].Skill, _turnUnit, p, 0);
                 int percentage = SkillHelper.GetPercentage(_turnUnit.DefSkilledChar.Skills[i].Skill, _turnUnit, p, 2, false, false);
-                p.AISel.value = (float)(attackPoint * percentage) * 0.01f * (float)num;
+                p.AISel.value = attackPoint * percentage * 0.01f * targetCount;
                 break;
             }
         }
@@ -520,11 +508,11 @@ public class EnemyTurn : UnitTurn
     private void FindMovePosWithoutAttack(UnitInfo unit, bool bRange)
     {
         Vector2 pos = new Vector2(_turnUnit.PosX, _turnUnit.PosY);
-        Vector2 pos2 = new Vector2(unit.PosX, unit.PosY);
+        Vector2 targetPos = new Vector2(unit.PosX, unit.PosY);
         // Starts from the unit's current distance, so the position changes only when a tile
         // strictly closer to the target is reachable. Otherwise pos stays as cleared, which
         // callers test as x == -1.
-        float minDist = (pos - pos2).sqrMagnitude;
+        float minDist = (pos - targetPos).sqrMagnitude;
         for (int j = 0; j < _field.MapHeight; j++)
         {
             for (int i = 0; i < _field.MapWidth; i++)
@@ -532,7 +520,7 @@ public class EnemyTurn : UnitTurn
                 if (IsMovable(i, j, bRange))
                 {
                     pos = new Vector2(i, j);
-                    float dist = (pos - pos2).sqrMagnitude;
+                    float dist = (pos - targetPos).sqrMagnitude;
                     if (dist < minDist)
                     {
                         unit.AISel.pos = new Position(i, j);
@@ -546,7 +534,7 @@ public class EnemyTurn : UnitTurn
     private Skill FindMostPowerfulSkill(UnitInfo unit)
     {
         Skill result = null;
-        int num = 0;
+        int maxAttackPoint = 0;
         DefSkilledChar.DefSkillRef[] skills = _turnUnit.DefSkilledChar.Skills;
         foreach (DefSkilledChar.DefSkillRef defSkillRef in skills)
         {
@@ -555,10 +543,10 @@ public class EnemyTurn : UnitTurn
             if (defSkillRef.Skill.ConsumingMana <= _turnUnit.Mana && SkillHelper.IsPureAttackable(defSkillRef.Skill))
             {
                 int attackPoint = SkillHelper.GetAttackPoint(defSkillRef.Skill, _turnUnit, unit, 0);
-                if (attackPoint > num)
+                if (attackPoint > maxAttackPoint)
                 {
                     result = defSkillRef.Skill;
-                    num = attackPoint;
+                    maxAttackPoint = attackPoint;
                 }
             }
         }
@@ -602,24 +590,24 @@ public class EnemyTurn : UnitTurn
         // Pursuers skip the best-value search and go straight for their chosen quarry.
         if (me.AI.AI != EnemyAI.Category.kPursuit)
         {
-            foreach (Player player2 in _players)
+            foreach (Player p in _players)
             {
-                player2.AISel.Clear();
-                Skill skill = FindMostPowerfulSkill(player2);
+                p.AISel.Clear();
+                Skill skill = FindMostPowerfulSkill(p);
                 if (skill != null)
                 {
-                    DetermineGeneralValue(player2, skill, bRange);
+                    DetermineGeneralValue(p, skill, bRange);
                 }
             }
-            float num2 = float.NegativeInfinity;
+            float maxValue = float.NegativeInfinity;
             // Players left cleared hold NegativeInfinity and never pass the strict comparison, so
             // player stays null when nobody can be attacked.
-            foreach (Player player3 in _players)
+            foreach (Player p in _players)
             {
-                if (num2 < player3.AISel.value)
+                if (maxValue < p.AISel.value)
                 {
-                    num2 = player3.AISel.value;
-                    player = player3;
+                    maxValue = p.AISel.value;
+                    player = p;
                 }
             }
         }
@@ -630,12 +618,12 @@ public class EnemyTurn : UnitTurn
                 // PursuitTarget 0 or 1 chases the player named by the lose condition, 2 the lowest
                 // weighted HP and defence, and 3 the nearest. This dereferences the result
                 // directly.
-                player = FindPursuitPlayer(me, bWizard: false);
+                player = FindPursuitPlayer(me, false);
                 player.AISel.Clear();
-                Skill skill2 = FindMostPowerfulSkill(player);
-                if (skill2 != null)
+                Skill skill = FindMostPowerfulSkill(player);
+                if (skill != null)
                 {
-                    DetermineGeneralValue(player, skill2, bRange);
+                    DetermineGeneralValue(player, skill, bRange);
                 }
                 // Fallback order: attack the quarry, else close in on it, else attack or approach
                 // the nearest player, else stay put.
@@ -646,10 +634,10 @@ public class EnemyTurn : UnitTurn
                     {
                         player = FindNearestPlayer(me);
                         player.AISel.Clear();
-                        skill2 = FindMostPowerfulSkill(player);
-                        if (skill2 != null)
+                        skill = FindMostPowerfulSkill(player);
+                        if (skill != null)
                         {
-                            DetermineGeneralValue(player, skill2, bRange);
+                            DetermineGeneralValue(player, skill, bRange);
                         }
                         if (player.AISel.pos.x == -1)
                         {
@@ -716,18 +704,18 @@ public class EnemyTurn : UnitTurn
             return false;
         }
         Player player = null;
-        foreach (Player player2 in _players)
+        foreach (Player p in _players)
         {
-            player2.AISel.Clear();
-            DetermineRangeValue(player2, bRange, bCheckNeighbor: true);
+            p.AISel.Clear();
+            DetermineRangeValue(p, bRange, true);
         }
-        float num = float.NegativeInfinity;
-        foreach (Player player3 in _players)
+        float maxValue = float.NegativeInfinity;
+        foreach (Player p in _players)
         {
-            if (num < player3.AISel.value)
+            if (maxValue < p.AISel.value)
             {
-                num = player3.AISel.value;
-                player = player3;
+                maxValue = p.AISel.value;
+                player = p;
             }
         }
         if (player == null)
@@ -786,36 +774,36 @@ public class EnemyTurn : UnitTurn
             return false;
         }
         Player player = null;
-        foreach (Player player2 in _players)
+        foreach (Player p in _players)
         {
-            player2.AISel.Clear();
+            p.AISel.Clear();
             // Attack-type skills are tried first; buffs and debuffs are tried only if no player
             // can be attacked.
-            DetermineWizardValue(player2, bRange, bCheckNeighbor: true, bPureAttack: true);
+            DetermineWizardValue(p, bRange, true, true);
         }
-        float num = float.NegativeInfinity;
-        foreach (Player player3 in _players)
+        float maxValue = float.NegativeInfinity;
+        foreach (Player p in _players)
         {
-            if (num < player3.AISel.value)
+            if (maxValue < p.AISel.value)
             {
-                num = player3.AISel.value;
-                player = player3;
+                maxValue = p.AISel.value;
+                player = p;
             }
         }
         if (player == null)
         {
-            foreach (Player player4 in _players)
+            foreach (Player p in _players)
             {
-                player4.AISel.Clear();
-                DetermineWizardValue(player4, bRange, bCheckNeighbor: true, bPureAttack: false);
+                p.AISel.Clear();
+                DetermineWizardValue(p, bRange, true, false);
             }
-            num = float.NegativeInfinity;
-            foreach (Player player5 in _players)
+            maxValue = float.NegativeInfinity;
+            foreach (Player p in _players)
             {
-                if (num < player5.AISel.value)
+                if (maxValue < p.AISel.value)
                 {
-                    num = player5.AISel.value;
-                    player = player5;
+                    maxValue = p.AISel.value;
+                    player = p;
                 }
             }
             if (player == null)
@@ -874,63 +862,63 @@ public class EnemyTurn : UnitTurn
         {
             return false;
         }
-        Enemy enemy2 = null;
+        Enemy target = null;
         // Healers score allies, including themselves, first with a safe distance from players and
         // then without it.
-        foreach (Enemy enemy3 in _enemies)
+        foreach (Enemy e in _enemies)
         {
-            enemy3.AISel.Clear();
-            DetermineHealerValue(enemy3, bRange, bCheckNeighbor: true);
+            e.AISel.Clear();
+            DetermineHealerValue(e, bRange, true);
         }
-        float num = float.NegativeInfinity;
-        foreach (Enemy enemy4 in _enemies)
+        float maxValue = float.NegativeInfinity;
+        foreach (Enemy e in _enemies)
         {
-            if (num < enemy4.AISel.value)
+            if (maxValue < e.AISel.value)
             {
-                num = enemy4.AISel.value;
-                enemy2 = enemy4;
+                maxValue = e.AISel.value;
+                target = e;
             }
         }
-        if (enemy2 == null)
+        if (target == null)
         {
-            foreach (Enemy enemy5 in _enemies)
+            foreach (Enemy e in _enemies)
             {
-                enemy5.AISel.Clear();
-                DetermineHealerValue(enemy5, bRange, bCheckNeighbor: false);
+                e.AISel.Clear();
+                DetermineHealerValue(e, bRange, false);
             }
-            num = float.NegativeInfinity;
-            foreach (Enemy enemy6 in _enemies)
+            maxValue = float.NegativeInfinity;
+            foreach (Enemy e in _enemies)
             {
-                if (num < enemy6.AISel.value)
+                if (maxValue < e.AISel.value)
                 {
-                    num = enemy6.AISel.value;
-                    enemy2 = enemy6;
+                    maxValue = e.AISel.value;
+                    target = e;
                 }
             }
         }
-        if (enemy2 == null)
+        if (target == null)
         {
             // With nothing to heal, the healer walks toward the nearest other ally. It stays put
             // when it is alone.
-            enemy2 = FindNearestEnemy(me);
-            if (enemy2 != null)
+            target = FindNearestEnemy(me);
+            if (target != null)
             {
-                enemy2.AISel.Clear();
-                FindMovePosWithoutAttack(enemy2, bRange);
-                if (enemy2.AISel.pos.x == -1)
+                target.AISel.Clear();
+                FindMovePosWithoutAttack(target, bRange);
+                if (target.AISel.pos.x == -1)
                 {
-                    enemy2.AISel.pos = new Position(_turnUnit.PosX, _turnUnit.PosY);
+                    target.AISel.pos = new Position(_turnUnit.PosX, _turnUnit.PosY);
                 }
             }
         }
-        if (enemy2 != null)
+        if (target != null)
         {
-            _targetUnit = enemy2;
-            _selectedSkill = enemy2.AISel.skill;
-            if (!IsCurrentPos(enemy2.AISel.pos.x, enemy2.AISel.pos.y))
+            _targetUnit = target;
+            _selectedSkill = target.AISel.skill;
+            if (!IsCurrentPos(target.AISel.pos.x, target.AISel.pos.y))
             {
-                _field.FindPath(_turnUnit.PosX, _turnUnit.PosY, enemy2.AISel.pos.x, enemy2.AISel.pos.y);
-                ChangePosition(_turnUnit.PosX, _turnUnit.PosY, enemy2.AISel.pos.x, enemy2.AISel.pos.y, false);
+                _field.FindPath(_turnUnit.PosX, _turnUnit.PosY, target.AISel.pos.x, target.AISel.pos.y);
+                ChangePosition(_turnUnit.PosX, _turnUnit.PosY, target.AISel.pos.x, target.AISel.pos.y, false);
                 return true;
             }
         }
@@ -966,19 +954,19 @@ public class EnemyTurn : UnitTurn
             return false;
         }
         Player player = null;
-        foreach (Player player2 in _players)
+        foreach (Player p in _players)
         {
-            player2.AISel.Clear();
+            p.AISel.Clear();
             // Bosses don't avoid tiles next to players.
-            DetermineBossValue(player2, bRange, bCheckNeighbor: false);
+            DetermineBossValue(p, bRange, false);
         }
-        float num = float.NegativeInfinity;
-        foreach (Player player3 in _players)
+        float maxValue = float.NegativeInfinity;
+        foreach (Player p in _players)
         {
-            if (num < player3.AISel.value)
+            if (maxValue < p.AISel.value)
             {
-                num = player3.AISel.value;
-                player = player3;
+                maxValue = p.AISel.value;
+                player = p;
             }
         }
         if (player == null)
@@ -1013,8 +1001,8 @@ public class EnemyTurn : UnitTurn
         _field.Clear();
         // Attack skills gather players in the marked area and buff skills gather enemies. The
         // chosen target is always added first.
-        bool flag = SkillHelper.IsAttackable(_selectedSkill);
-        if (flag)
+        bool bAttack = SkillHelper.IsAttackable(_selectedSkill);
+        if (bAttack)
         {
             SkillEffectDirAttack skillEffectDirAttack = _selectedSkill.Effects[0] as SkillEffectDirAttack;
             if (skillEffectDirAttack == null)
@@ -1046,7 +1034,7 @@ public class EnemyTurn : UnitTurn
             _field.FindBuffableReach(_skillTarget.PosX, _skillTarget.PosY, _selectedSkill.SkillRange, 0);
         }
         _skillTargets.Add(_skillTarget);
-        if (flag)
+        if (bAttack)
         {
             foreach (Player player in _players)
             {
@@ -1076,9 +1064,9 @@ public class EnemyTurn : UnitTurn
         _bEnableCounter = true;
         // Same threshold as SetGeneralValue, but clamped at zero so a large quickness deficit
         // can't make it negative; the clamped value is what gets charged as _counterTPConsumed.
-        int num = (20 + (_skillTarget.GetCurrentAbility(Ability.Kind.kQuickness) - _turnUnit.GetCurrentAbility(Ability.Kind.kQuickness)) / 10);
-        num = Mathf.Max(0, num);
-        if (_skillTarget.SequenceValue < num)
+        int counterThreshold = 20 + (_skillTarget.GetCurrentAbility(Ability.Kind.kQuickness) - _turnUnit.GetCurrentAbility(Ability.Kind.kQuickness)) / 10;
+        counterThreshold = Mathf.Max(0, counterThreshold);
+        if (_skillTarget.SequenceValue < counterThreshold)
         {
             _bEnableCounter = false;
         }
@@ -1100,7 +1088,7 @@ public class EnemyTurn : UnitTurn
         }
         if (_bEnableCounter)
         {
-            _counterTPConsumed = num;
+            _counterTPConsumed = counterThreshold;
         }
     }
 
@@ -1146,12 +1134,11 @@ public class EnemyTurn : UnitTurn
         if (!(_turnUnit is Enemy me))
         {
             Debug.Log("Who am I? I'm not an enemy?");
-            CompleteTurn(bWait: true);
+            CompleteTurn(true);
             return;
         }
-        bool flag = false;
         // EnemyType 0 or any unknown value uses the melee logic.
-        flag = me.EnemyType switch
+        bool bMoved = me.EnemyType switch
         {
             1 => MoveRange(me), 
             2 => MoveWizard(me), 
@@ -1159,14 +1146,14 @@ public class EnemyTurn : UnitTurn
             4 => MoveBoss(me), 
             _ => MoveGeneral(me), 
         };
-        if (flag)
+        if (bMoved)
         {
             CameraController.Instance.TargetTransform = _turnUnit.ArmedVehicleController.Transform;
             OnUpdateInternal = OnUpdateMove;
         }
         else if (_selectedSkill == null)
         {
-            CompleteTurn(bWait: true);
+            CompleteTurn(true);
         }
         else
         {
@@ -1177,8 +1164,8 @@ public class EnemyTurn : UnitTurn
     private void OnUpdateDecidePosition()
     {
         Position pos = new Position(0, 0);
-        Vector2 pos2 = new Vector2(_targetUnit.PosX, _targetUnit.PosY);
-        Vector2 pos3 = default(Vector2);
+        Vector2 targetPos = new Vector2(_targetUnit.PosX, _targetUnit.PosY);
+        Vector2 tilePos = default(Vector2);
         float minDist = float.PositiveInfinity;
         for (int i = 0; i < _field.MapHeight; i++)
         {
@@ -1186,8 +1173,8 @@ public class EnemyTurn : UnitTurn
             {
                 if (_field.IsMovable(j, i))
                 {
-                    pos3 = new Vector2(j, i);
-                    float dist = (pos3 - pos2).sqrMagnitude;
+                    tilePos = new Vector2(j, i);
+                    float dist = (tilePos - targetPos).sqrMagnitude;
                     if (dist < minDist)
                     {
                         pos = new Position(j, i);
@@ -1225,7 +1212,7 @@ public class EnemyTurn : UnitTurn
                 dir = DirDefs.CharDir.kSouth;
             }
             _turnUnit.ArmedVehicleController.ChangeDir(dir);
-            _turnUnit.ArmedVehicleController.SetTargetPos(new Vector3((float)currentTargetPos.x + 0.5f, 0f, (float)currentTargetPos.y + 0.5f), true, 0f);
+            _turnUnit.ArmedVehicleController.SetTargetPos(new Vector3(currentTargetPos.x + 0.5f, 0f, currentTargetPos.y + 0.5f), true, 0f);
             _turnUnit.ArmedVehicleController.AniController.SetAnimation("Run");
             return;
         }
@@ -1240,7 +1227,7 @@ public class EnemyTurn : UnitTurn
         }
         else
         {
-            CompleteTurn(bWait: false);
+            CompleteTurn(false);
         }
     }
 
@@ -1248,22 +1235,22 @@ public class EnemyTurn : UnitTurn
     {
         if (_selectedSkill == null)
         {
-            CompleteTurn(bWait: false);
+            CompleteTurn(false);
             return;
         }
         _skillTarget = _targetUnit;
         // Read before SetSkillTargets, which clears the field state.
         int terrainCBRatio = _field.GetAttackRange(_targetUnit.PosX, _targetUnit.PosY);
         SetSkillTargets();
-        bool flag = _targetUnit is Player;
-        if (flag)
+        bool bPlayerTarget = _targetUnit is Player;
+        if (bPlayerTarget)
         {
             CheckPlayerCounter();
             // Mirror of the counter threshold with the two units swapped, shown to the player as
             // the cost to evade. Clamped at zero like the counter value.
-            int num = (20 + (_turnUnit.GetCurrentAbility(Ability.Kind.kQuickness) - _skillTarget.GetCurrentAbility(Ability.Kind.kQuickness)) / 10);
-            num = Mathf.Max(0, num);
-            CounterEvadeController.Instance.Show(!_bEnableCounter, num, _skillTarget.SequenceValue, OnCounterEvadeButton);
+            int evadeCost = 20 + (_turnUnit.GetCurrentAbility(Ability.Kind.kQuickness) - _skillTarget.GetCurrentAbility(Ability.Kind.kQuickness)) / 10;
+            evadeCost = Mathf.Max(0, evadeCost);
+            CounterEvadeController.Instance.Show(!_bEnableCounter, evadeCost, _skillTarget.SequenceValue, OnCounterEvadeButton);
             if (Application.loadedLevelName == "TutorialGame")
             {
                 if (ImmortalCon.TutorialStep == 6 && _bEnableCounter)
@@ -1277,7 +1264,7 @@ public class EnemyTurn : UnitTurn
         }
         BattleInfoController.Instance.Show(true, _turnUnit, _targetUnit, terrainCBRatio, false, _bEnableCounter);
         BattleInfoController.Instance.SetSkill(_selectedSkill);
-        if (flag)
+        if (bPlayerTarget)
         {
             SetFieldButton(true, false, false, false);
         }

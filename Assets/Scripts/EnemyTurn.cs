@@ -1140,10 +1140,10 @@ public class EnemyTurn : UnitTurn
         // EnemyType 0 or any unknown value uses the melee logic.
         bool bMoved = me.EnemyType switch
         {
-            1 => MoveRange(me), 
-            2 => MoveWizard(me), 
-            3 => MoveHealer(me), 
-            4 => MoveBoss(me), 
+            (int)AppHelper.EnemyType.kRanger => MoveRange(me), 
+            (int)AppHelper.EnemyType.kMagicalAttacker => MoveWizard(me), 
+            (int)AppHelper.EnemyType.kHealer => MoveHealer(me), 
+            (int)AppHelper.EnemyType.kEternal => MoveBoss(me), 
             _ => MoveGeneral(me), 
         };
         if (bMoved)

@@ -13,7 +13,7 @@ public static class SkillHelper
 		int abilitySum = 0;
 		int abilityCount = 0;
 		//指定してある能力のパラメータを合計する。
-		for( int ite = 0; ite < 11; ite++ )
+		for( int ite = 0; ite < (int)Ability.Kind.kLength; ite++ )
 		{
 			// Bits 0..10 of the mask select abilities by index, so a mask of 0b101 averages
 			// abilities 0 and 2.

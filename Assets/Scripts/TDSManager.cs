@@ -307,10 +307,10 @@ public class TDSManager: ManagerBase {
 		SaveFileIOController.Instance.OnLoadingCallback = Cleanup;
 		
 		// An ObstacleShader of 0 selects material set 0; any other value selects set 2.
-		if ( GameSettings.ObstacleShader == 0 ) {
-			MapController.Instance.ChangeObstacleMaterialsAll( 0 );
+		if ( GameSettings.ObstacleShader == (int)GameSettings.eObstacleShader.TRANSPARENCY ) {
+			MapController.Instance.ChangeObstacleMaterialsAll( (int)eObstacleMaterial.ALPHA );
 		} else {
-			MapController.Instance.ChangeObstacleMaterialsAll( 2 );
+			MapController.Instance.ChangeObstacleMaterialsAll( (int)eObstacleMaterial.IGNORE_DEPTH );
 		}
 		
 		ShowDialog( 8 );

@@ -1096,7 +1096,7 @@ public class EnemyTurn : UnitTurn
     {
         // The battle info display is updated only when the choice actually changes. Index 0 means
         // counter; any other index means evade.
-        bool bCounter = _bCounter;
+        bool bOldCounter = _bCounter;
         if (index == 0)
         {
             _bCounter = true;
@@ -1105,7 +1105,7 @@ public class EnemyTurn : UnitTurn
         {
             _bCounter = false;
         }
-        if (bCounter != _bCounter)
+        if (bOldCounter != _bCounter)
         {
             BattleInfoController.Instance.ChangeCounterState(_bCounter);
         }

@@ -76,7 +76,7 @@ public class Ability : ICloneable
     /// </summary>
     public int[] State { get { return _state; } }
     public int this[Kind k] { get { return _state[(int)k]; } set { _state[(int)k] = value; } }
-    public int this[int i] { get { return _state[(int)i]; } set { _state[(int)i] = value; } }
+    public int this[int i] { get { return _state[i]; } set { _state[i] = value; } }
 
     public virtual object Clone()
     {

@@ -77,10 +77,10 @@ public class RandomPrefabGenerator : MonoBehaviour {
 				_bRotationDecided = true;
 			}
 			
-			GameObject obj = Instantiate(_prefabs[Random.Range(0, _prefabs.Length)],
+			GameObject go = Instantiate(_prefabs[Random.Range(0, _prefabs.Length)],
 				createPos, _rotation) as GameObject;
 			if(_isLocal)
-				obj.transform.parent = _transform;
+				go.transform.parent = _transform;
 			
 			_addedCount++;
 			// Adding the gap to the scheduled time, not to Time.time, keeps spacing even when a

@@ -11,7 +11,7 @@ public class MenuBackController : MonoBehaviour
 	/// <summary>
 	/// 0 idle, 1 fading in toward clear, 2 fading out to half darkness.
 	/// </summary>
-	private int _flag;
+	private int _fadeState;
 	private float _speed = 3f;
 	#endregion
 
@@ -49,34 +49,34 @@ public class MenuBackController : MonoBehaviour
 	void Start()
 	{
 		// Starts cleared until the menu opens.
-		if (_flag == 0)
+		if (_fadeState == 0)
 			gameObject.SetActive(false);
 	}
 
 	void Update()
 	{
-		if (_flag == 1)
+		if (_fadeState == 1)
 		{
 			Color color = _guiTexture.color;
 			color.a -= _speed * Time.deltaTime;
 			if (color.a <= 0)
 			{
 				color.a = 0;
-				_flag = 0;
+				_fadeState = 0;
 				_guiTexture.color = color;
 				gameObject.SetActive(false);
 				return;
 			}
 			_guiTexture.color = color;
 		}
-		else if (_flag == 2)
+		else if (_fadeState == 2)
 		{
 			Color color = _guiTexture.color;
 			color.a += _speed * Time.deltaTime;
 			if (color.a >= 0.5f)
 			{
 				color.a = 0.5f;
-				_flag = 0;
+				_fadeState = 0;
 			}
 			_guiTexture.color = color;
 		}
@@ -84,14 +84,14 @@ public class MenuBackController : MonoBehaviour
 
 	public void FadeIn()
 	{
-		_flag = 1;
+		_fadeState = 1;
 	}
 
 	public void FadeOut()
 	{
 		// Activated first, since Update does not run on an inactive object.
 		gameObject.SetActive(true);
-		_flag = 2;
+		_fadeState = 2;
 	}
 	#endregion
 }

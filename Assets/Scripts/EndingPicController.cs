@@ -88,14 +88,14 @@ public class EndingPicController : MonoBehaviour
 			
 			if (_pic.texture != null && _cover.texture != null)
 			{
-				float halfWidth = _pic.texture.width;
-				float halfHeight = _pic.texture.height;
-				// Centres the texture at its full size; the "half" names hold full dimensions.
-				_pic.pixelInset = new Rect(-halfWidth * 0.5f, -halfHeight * 0.5f, halfWidth, halfHeight);
+				float width = _pic.texture.width;
+				float height = _pic.texture.height;
+				// Centres the texture at its full size.
+				_pic.pixelInset = new Rect(-width * 0.5f, -height * 0.5f, width, height);
 				
-				halfWidth = _pic.texture.width;
-				halfHeight = _pic.texture.height;
-				_cover.pixelInset = new Rect(-halfWidth * 0.5f, -halfHeight * 0.5f, halfWidth, halfHeight);
+				width = _pic.texture.width;
+				height = _pic.texture.height;
+				_cover.pixelInset = new Rect(-width * 0.5f, -height * 0.5f, width, height);
 				
 				// Alpha 0.5 is where the fade in Update starts from.
 				_pic.color = new Color(0.5f, 0.5f, 0.5f, 0.5f);

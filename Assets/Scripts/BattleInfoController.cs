@@ -221,8 +221,8 @@ public class BattleInfoController : MonoBehaviour {
 		// The skill list opens only after both boxes finish sliding in. Opposing sides get attack
 		// skills, same side gets beneficial ones.
 		if(_bSelectSkill && _attacker.IsAppeared && _defender.IsAppeared) {
-			bool bAttackerPlayer = !(_attackerInfo as Player == null);
-			bool bDefenderPlayer = !(_defenderInfo as Player == null);
+			bool bAttackerPlayer = _attackerInfo as Player != null;
+			bool bDefenderPlayer = _defenderInfo as Player != null;
 			if(bAttackerPlayer != bDefenderPlayer)
 				SkillListController.Instance.ShowAttackSkills(_attackerInfo, _defenderInfo, _range);
 			else

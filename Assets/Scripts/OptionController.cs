@@ -121,17 +121,17 @@ public class OptionController : MonoBehaviour
 			// Transparency takes priority; obstacle material 1 is used whatever shader is picked.
 			if (GameSettings.DoesObstacleHaveTransparency)
 			{
-				MapController.Instance.ChangeObstacleMaterialsAll(1);
+				MapController.Instance.ChangeObstacleMaterialsAll((int)eObstacleMaterial.TRANSPARENCY);
 			}
 			else
 			{
-				if (GameSettings.ObstacleShader == 0)
+				if (GameSettings.ObstacleShader == (int)GameSettings.eObstacleShader.TRANSPARENCY)
 				{
-					MapController.Instance.ChangeObstacleMaterialsAll(0);
+					MapController.Instance.ChangeObstacleMaterialsAll((int)eObstacleMaterial.ALPHA);
 				}
 				else
 				{
-					MapController.Instance.ChangeObstacleMaterialsAll(2);
+					MapController.Instance.ChangeObstacleMaterialsAll((int)eObstacleMaterial.IGNORE_DEPTH);
 				}
 			}
 		}
@@ -145,17 +145,17 @@ public class OptionController : MonoBehaviour
 			GameSettings.DoesObstacleHaveTransparency = _transparency.SelectedIndex == 0;
 			if (GameSettings.DoesObstacleHaveTransparency)
 			{
-				MapController.Instance.ChangeObstacleMaterialsAll(1);
+				MapController.Instance.ChangeObstacleMaterialsAll((int)eObstacleMaterial.TRANSPARENCY);
 			}
 			else
 			{
-				if (GameSettings.ObstacleShader == 0)
+				if (GameSettings.ObstacleShader == (int)GameSettings.eObstacleShader.TRANSPARENCY)
 				{
-					MapController.Instance.ChangeObstacleMaterialsAll(0);
+					MapController.Instance.ChangeObstacleMaterialsAll((int)eObstacleMaterial.ALPHA);
 				}
 				else
 				{
-					MapController.Instance.ChangeObstacleMaterialsAll(2);
+					MapController.Instance.ChangeObstacleMaterialsAll((int)eObstacleMaterial.IGNORE_DEPTH);
 				}
 			}
 		}

@@ -305,32 +305,32 @@ public class UnitTurn {
 		}
 		// During the skill the target turns to face the acting unit; during a counter the acting
 		// unit turns to face the countering one.
-		UnitInfo player = _onUpdateInternalTemp == OnUpdatePlaySkill ? _skillTarget : _turnUnit;
-		UnitInfo enemy = _onUpdateInternalTemp == OnUpdatePlaySkill ? _turnUnit : _skillTarget;
+		UnitInfo facedUnit = _onUpdateInternalTemp == OnUpdatePlaySkill ? _skillTarget : _turnUnit;
+		UnitInfo turningUnit = _onUpdateInternalTemp == OnUpdatePlaySkill ? _turnUnit : _skillTarget;
 		int x = 0;
 		int y = 0;
 		// Distances are only computed for the skill; for a counter x and y stay 0, so only shared
 		// rows or columns pick a cardinal facing.
 		if (_onUpdateInternalTemp == OnUpdatePlaySkill) {
-			x = Mathf.Abs(enemy.PosX - player.PosX);
-			y = Mathf.Abs(enemy.PosY - player.PosY);
+			x = Mathf.Abs(turningUnit.PosX - facedUnit.PosX);
+			y = Mathf.Abs(turningUnit.PosY - facedUnit.PosY);
 		}
 		// The larger offset picks the axis; ties go north or south.
-		if (player.PosX == enemy.PosX || ((x != 0 || y != 0) && y >= x)) {
-			if (player.PosY > enemy.PosY) {
-				enemy.ArmedVehicleController.ChangeDir(DirDefs.CharDir.kNorth);
-			} else if (player.PosY < enemy.PosY) {
-				enemy.ArmedVehicleController.ChangeDir(DirDefs.CharDir.kSouth);
+		if (facedUnit.PosX == turningUnit.PosX || ((x != 0 || y != 0) && y >= x)) {
+			if (facedUnit.PosY > turningUnit.PosY) {
+				turningUnit.ArmedVehicleController.ChangeDir(DirDefs.CharDir.kNorth);
+			} else if (facedUnit.PosY < turningUnit.PosY) {
+				turningUnit.ArmedVehicleController.ChangeDir(DirDefs.CharDir.kSouth);
 			}
-		} else if (player.PosY == enemy.PosY || ((x != 0 || y != 0) && x >= y)) {
-			if (player.PosX > enemy.PosX) {
-				enemy.ArmedVehicleController.ChangeDir(DirDefs.CharDir.kEast);
-			} else if (player.PosX < enemy.PosX) {
-				enemy.ArmedVehicleController.ChangeDir(DirDefs.CharDir.kWest);
+		} else if (facedUnit.PosY == turningUnit.PosY || ((x != 0 || y != 0) && x >= y)) {
+			if (facedUnit.PosX > turningUnit.PosX) {
+				turningUnit.ArmedVehicleController.ChangeDir(DirDefs.CharDir.kEast);
+			} else if (facedUnit.PosX < turningUnit.PosX) {
+				turningUnit.ArmedVehicleController.ChangeDir(DirDefs.CharDir.kWest);
 			}
 		}
 		// The final turn aims straight at the other unit's world position.
-		enemy.ArmedVehicleController.ChangeDir(player.ArmedVehicleController.Transform.position);
+		turningUnit.ArmedVehicleController.ChangeDir(facedUnit.ArmedVehicleController.Transform.position);
 		OnUpdateInternal = OnUpdateCheckDir;
 	}
 
@@ -440,8 +440,8 @@ public class UnitTurn {
 			// division per target.
 			if (sum > 0) {
 				_turnUnit.ChangeHP(sum);
-				Vector3 vector = _turnUnit.ArmedVehicleController.Transform.position;
-				PointGroupController.Instance.AddPoint(vector.x, vector.y + _turnUnit.ArmedVehicleController.UnitInfoController.Lift + 0.1F, vector.z, sum, 0);
+				Vector3 pos = _turnUnit.ArmedVehicleController.Transform.position;
+				PointGroupController.Instance.AddPoint(pos.x, pos.y + _turnUnit.ArmedVehicleController.UnitInfoController.Lift + 0.1F, pos.z, sum, 0);
 			}
 
 			OnUpdateInternal = OnUpdatePresentEnemyPoint;
@@ -462,9 +462,9 @@ public class UnitTurn {
 
 				// _comboCount 2 marks the combo as used so it is never repeated in this turn.
 				if (_skillTarget.HP > 0 && _comboCount == 1) {
-					Vector3 vector = _turnUnit.ArmedVehicleController.Transform.position;
-					vector.y += _turnUnit.ArmedVehicleController.UnitInfoController.Lift * 0.5F;
-					Object.Instantiate(SceneResourceCon.Instance.ComboPrefab, vector, Quaternion.identity);
+					Vector3 pos = _turnUnit.ArmedVehicleController.Transform.position;
+					pos.y += _turnUnit.ArmedVehicleController.UnitInfoController.Lift * 0.5F;
+					Object.Instantiate(SceneResourceCon.Instance.ComboPrefab, pos, Quaternion.identity);
 					_comboCount = 2;
 					_selectedSkill.Ready();
 

@@ -18,10 +18,10 @@ public class OccupationCon : CommonDefCon<Occupation>
 	/// </summary>
 	public Occupation Find(string name)
 	{
-		foreach (Occupation i in _con)
+		foreach (Occupation occupation in _con)
 		{
-			if (i.Names[0] == name)
-				return i;
+			if (occupation.Names[0] == name)
+				return occupation;
 		}
 		return null;
 	}

@@ -52,12 +52,12 @@ public class DefCharCon {
                 {
                     return false;
                 }
-                int tempCount = int.Parse(reader.ReadLine());
+                int count = int.Parse(reader.ReadLine());
 
-                _chars[i] = new DefChar[tempCount];
+                _chars[i] = new DefChar[count];
                 if (_chars[i] == null)
                 {
-                    Debug.Log("Failed: _chars[i] = new DefChar[" + tempCount + "]");
+                    Debug.Log("Failed: _chars[i] = new DefChar[" + count + "]");
                     return false;
                 }
 
@@ -66,8 +66,8 @@ public class DefCharCon {
                     // Definition type by category index; every index above 1 gets an NPC.
                     switch (i)
                     {
-                        case 0: _chars[i][t] = new DefPlayer(); break;
-                        case 1: _chars[i][t] = new DefEnemy(); break;
+                        case (int)CharDefs.Category.kPlayer: _chars[i][t] = new DefPlayer(); break;
+                        case (int)CharDefs.Category.kEnemy: _chars[i][t] = new DefEnemy(); break;
                         default: _chars[i][t] = new DefNPC(); break;
                     }
                     if (_chars[i][t] == null)

@@ -303,8 +303,8 @@ public class UnitTurn {
 		if (_onUpdateInternalTemp == OnUpdatePlayCounter) {
 			_oldDir = _skillTarget.ArmedVehicleController.CurrentDir;
 		}
-		// During the skill the target turns to face the acting unit; during a counter the acting
-		// unit turns to face the countering one.
+		// During the skill the acting unit turns to face the target; during a counter the
+		// countering unit turns to face the acting one.
 		UnitInfo facedUnit = _onUpdateInternalTemp == OnUpdatePlaySkill ? _skillTarget : _turnUnit;
 		UnitInfo turningUnit = _onUpdateInternalTemp == OnUpdatePlaySkill ? _turnUnit : _skillTarget;
 		int x = 0;

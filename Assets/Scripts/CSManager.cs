@@ -239,7 +239,7 @@ public class CSManager : ManagerBase
 		
 
 		// Any ObstacleShader value other than 0 selects material set 2.
-		if (GameSettings.ObstacleShader == 0)
+		if (GameSettings.ObstacleShader == (int)GameSettings.eObstacleShader.TRANSPARENCY)
 		{
 			MapController.Instance.ChangeObstacleMaterialsAll((int)eObstacleMaterial.ALPHA);
 		}

@@ -379,13 +379,13 @@ public class DSManager : ManagerBase
 		SaveFileIOController.Instance.OnLoadingCallback = Cleanup;
 		
 		
-		if (GameSettings.ObstacleShader == 0)
+		if (GameSettings.ObstacleShader == (int)GameSettings.eObstacleShader.TRANSPARENCY)
 		{
-			MapController.Instance.ChangeObstacleMaterialsAll(0);
+			MapController.Instance.ChangeObstacleMaterialsAll((int)eObstacleMaterial.ALPHA);
 		}
 		else
 		{
-			MapController.Instance.ChangeObstacleMaterialsAll(2);
+			MapController.Instance.ChangeObstacleMaterialsAll((int)eObstacleMaterial.IGNORE_DEPTH);
 		}
 		
 		

@@ -229,13 +229,13 @@ public class ESManager : ManagerBase
 		
 
 		// Any ObstacleShader value other than 0 selects material set 2.
-		if (GameSettings.ObstacleShader == 0)
+		if (GameSettings.ObstacleShader == (int)GameSettings.eObstacleShader.TRANSPARENCY)
 		{
-			MapController.Instance.ChangeObstacleMaterialsAll(0);
+			MapController.Instance.ChangeObstacleMaterialsAll((int)eObstacleMaterial.ALPHA);
 		}
 		else
 		{
-			MapController.Instance.ChangeObstacleMaterialsAll(2);
+			MapController.Instance.ChangeObstacleMaterialsAll((int)eObstacleMaterial.IGNORE_DEPTH);
 		}
 
 

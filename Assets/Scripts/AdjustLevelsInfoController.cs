@@ -30,9 +30,9 @@ public class AdjustLevelsInfoController : MonoBehaviour {
 	}
 
 	void Start() {
-		_name.font = ControlTower.Instance.Fonts[2];
+		_name.font = ControlTower.Instance.Fonts[(int)ControlTower.FontSize.kFontSS];
 
-		_level.font = ControlTower.Instance.NumFonts[2];
+		_level.font = ControlTower.Instance.NumFonts[(int)ControlTower.FontSize.kFontSS];
 	}
  
 	public void Set(int index, Texture face, string name, int current, int after, int dx, int dy) {

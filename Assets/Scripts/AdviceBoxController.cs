@@ -42,7 +42,7 @@ public class AdviceBoxController : MonoBehaviour
     //##########################################################################
     void Start()
     {
-        _text.GUIText.font = ControlTower.Instance.Fonts[1];
+        _text.GUIText.font = ControlTower.Instance.Fonts[(int)ControlTower.FontSize.kFontS];
         // Starts hidden. This runs after Awake, so Instance is already set before the box is
         // hidden.
         this.gameObject.SetActive(false);

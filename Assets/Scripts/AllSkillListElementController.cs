@@ -39,10 +39,10 @@ public class AllSkillListElementController : MonoBehaviour
 	void Start()
 	{
 		_name.font = ControlTower.Instance.Fonts[3];
-		_power.font = ControlTower.Instance.NumFonts[2];
-		_range.font = ControlTower.Instance.NumFonts[2];
-		_effect.font = ControlTower.Instance.NumFonts[2];
-		_ap.font = ControlTower.Instance.NumFonts[2];
+		_power.font = ControlTower.Instance.NumFonts[(int)ControlTower.FontSize.kFontSS];
+		_range.font = ControlTower.Instance.NumFonts[(int)ControlTower.FontSize.kFontSS];
+		_effect.font = ControlTower.Instance.NumFonts[(int)ControlTower.FontSize.kFontSS];
+		_ap.font = ControlTower.Instance.NumFonts[(int)ControlTower.FontSize.kFontSS];
 		_desc.GUIText.font = ControlTower.Instance.Fonts[3];
 	}
 

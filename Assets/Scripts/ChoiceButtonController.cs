@@ -18,7 +18,7 @@ public class ChoiceButtonController : GUITextureButtonController
 	
 	public void SetFont()
 	{
-		_text.font = ControlTower.Instance.Fonts[1];
+		_text.font = ControlTower.Instance.Fonts[(int)ControlTower.FontSize.kFontS];
 		// Each button gets its own material copy so that Select can recolour it alone.
 		_text.material = new Material( _text.font.material );
 	}

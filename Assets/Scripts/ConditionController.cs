@@ -40,8 +40,8 @@ public class ConditionController : SlidingController
 		
 		//クエスト名
 		_stageName.font = ControlTower.Instance.Fonts[0];
-		_victory.font = ControlTower.Instance.Fonts[1];
-		_defeat.font = ControlTower.Instance.Fonts[1];
+		_victory.font = ControlTower.Instance.Fonts[(int)ControlTower.FontSize.kFontS];
+		_defeat.font = ControlTower.Instance.Fonts[(int)ControlTower.FontSize.kFontS];
 	}
 
 	protected void Update()

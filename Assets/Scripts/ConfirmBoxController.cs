@@ -24,7 +24,7 @@ public class ConfirmBoxController : SlidingController
 	protected void Start()
 	{
 		base.Start();
-		_message.font = ControlTower.Instance.Fonts[2];
+		_message.font = ControlTower.Instance.Fonts[(int)ControlTower.FontSize.kFontSS];
 	}
 	
 	private void Awake()

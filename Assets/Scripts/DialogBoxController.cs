@@ -40,8 +40,8 @@ public class DialogBoxController : SlidingController
 		base.Start();
 		
 		//font
-		_name.font = ControlTower.Instance.Fonts[1];
-		_text.GUIText.font = ControlTower.Instance.Fonts[1];
+		_name.font = ControlTower.Instance.Fonts[(int)ControlTower.FontSize.kFontS];
+		_text.GUIText.font = ControlTower.Instance.Fonts[(int)ControlTower.FontSize.kFontS];
 	}
 
 	protected void Update()

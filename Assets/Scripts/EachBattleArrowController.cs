@@ -25,7 +25,7 @@ public class EachBattleArrowController : SlidingController {
 	{
 		base.Start();
 		if(_skillName != null) {
-			_skillName.font = ControlTower.Instance.Fonts[2];
+			_skillName.font = ControlTower.Instance.Fonts[(int)ControlTower.FontSize.kFontSS];
 			// A new material per text keeps colour changes from affecting other texts that share
 			// the font material.
 			_skillName.material = new Material(_skillName.font.material);
@@ -37,7 +37,7 @@ public class EachBattleArrowController : SlidingController {
 		if(_attackPoint.material != null)
 			_attackPoint.material.color = Color.white;
 
-		_percentage.font = ControlTower.Instance.NumFonts[1];
+		_percentage.font = ControlTower.Instance.NumFonts[(int)ControlTower.FontSize.kFontS];
 		_percentage.material = new Material(_percentage.font.material);
 		if(_percentage.material != null)
 			_percentage.material.color = Color.white;

@@ -36,9 +36,9 @@ public class EachBattleInfoController : SlidingController {
 	protected new void Start()
 	{
 		base.Start();
-		_name.font = ControlTower.Instance.Fonts[1];
-		_hpText.font = ControlTower.Instance.NumFonts[2];
-		_manaText.font = ControlTower.Instance.NumFonts[2];
+		_name.font = ControlTower.Instance.Fonts[(int)ControlTower.FontSize.kFontS];
+		_hpText.font = ControlTower.Instance.NumFonts[(int)ControlTower.FontSize.kFontSS];
+		_manaText.font = ControlTower.Instance.NumFonts[(int)ControlTower.FontSize.kFontSS];
 	}
 
 	public new void Show(bool bShow)

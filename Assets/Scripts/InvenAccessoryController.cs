@@ -62,8 +62,8 @@ public class InvenAccessoryController: MonoBehaviour {
 	}
 
 	void Start() {
-		_name.font		= ControlTower.Instance.Fonts[2];
-		_ability.font	= ControlTower.Instance.Fonts[2];
+		_name.font		= ControlTower.Instance.Fonts[(int)ControlTower.FontSize.kFontSS];
+		_ability.font	= ControlTower.Instance.Fonts[(int)ControlTower.FontSize.kFontSS];
 	}
 	
 	void Update() {

@@ -31,7 +31,7 @@ public class PartyNoticeController : SlidingController
 	{
 		base.Start();
 
-		_text.font = ControlTower.Instance.Fonts[1];
+		_text.font = ControlTower.Instance.Fonts[(int)ControlTower.FontSize.kFontS];
 	}
 
 	protected new void Update()

@@ -90,8 +90,8 @@ public class PartySlotController : MonoBehaviour
                                        _exp.pixelOffset.y + vertOffset);
     
         _faceCover.enabled = false;
-        _level.font = ControlTower.Instance.NumFonts[2];
-        _exp.font = ControlTower.Instance.NumFonts[2];
+        _level.font = ControlTower.Instance.NumFonts[(int)ControlTower.FontSize.kFontSS];
+        _exp.font = ControlTower.Instance.NumFonts[(int)ControlTower.FontSize.kFontSS];
         Activate(false, -1, 0, 0, null, false);
     }
     

@@ -26,8 +26,8 @@ public class SaveFileIOSlotController : GUITextureButtonController
 	
 	void Start()
 	{
-		_stageName.font = ControlTower.Instance.Fonts[1];
-		_dateTime.font = ControlTower.Instance.NumFonts[2];
+		_stageName.font = ControlTower.Instance.Fonts[(int)ControlTower.FontSize.kFontS];
+		_dateTime.font = ControlTower.Instance.NumFonts[(int)ControlTower.FontSize.kFontSS];
 	}
 
 	string GetFileName(int index)

@@ -36,9 +36,9 @@ public class StatusController: MonoBehaviour {
 	
 	// Methods .................................................................
 	void Start() {
-		_name.font			= ControlTower.Instance.Fonts[1];
-		_level.font			= ControlTower.Instance.NumFonts[1];
-		_exp.font			= ControlTower.Instance.NumFonts[1];
+		_name.font			= ControlTower.Instance.Fonts[(int)ControlTower.FontSize.kFontS];
+		_level.font			= ControlTower.Instance.NumFonts[(int)ControlTower.FontSize.kFontS];
+		_exp.font			= ControlTower.Instance.NumFonts[(int)ControlTower.FontSize.kFontS];
 		
 		_job.font			= ControlTower.Instance.Fonts[3];
 		_weapon.font		= ControlTower.Instance.Fonts[3];
@@ -48,7 +48,7 @@ public class StatusController: MonoBehaviour {
 		_armorAbility.font	= ControlTower.Instance.Fonts[3];
 		
 		foreach ( GUIText g in _abilities ) {
-			g.font = ControlTower.Instance.NumFonts[2];
+			g.font = ControlTower.Instance.NumFonts[(int)ControlTower.FontSize.kFontSS];
 		}
 	}
 	

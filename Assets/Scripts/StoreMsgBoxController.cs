@@ -24,7 +24,7 @@ public class StoreMsgBoxController: SlidingController {
 	new protected void Start() {
 		base.Start();
 		
-		_message.GUIText.font = ControlTower.Instance.Fonts[1];
+		_message.GUIText.font = ControlTower.Instance.Fonts[(int)Common.FontKind.kStandardFont];
 	}
 	
 	void Awake() {

@@ -31,7 +31,7 @@ public class TipDlgController : SlidingController
 	{
 		base.Start();
 
-		_text.GUIText.font = ControlTower.Instance.Fonts[1];
+		_text.GUIText.font = ControlTower.Instance.Fonts[(int)ControlTower.FontSize.kFontS];
 	}
 
 	protected new void Update()

@@ -56,14 +56,14 @@ public class UnitStatusController : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
-		_name.font = ControlTower.Instance.Fonts[1];
-		_level.font = ControlTower.Instance.NumFonts[1];
-		_exp.font = ControlTower.Instance.NumFonts[1];
+		_name.font = ControlTower.Instance.Fonts[(int)ControlTower.FontSize.kFontS];
+		_level.font = ControlTower.Instance.NumFonts[(int)ControlTower.FontSize.kFontS];
+		_exp.font = ControlTower.Instance.NumFonts[(int)ControlTower.FontSize.kFontS];
 		foreach(GUIText text in _abilities)
-			text.font = ControlTower.Instance.NumFonts[2];
-		_hp.font = ControlTower.Instance.NumFonts[2];
-		_ap.font = ControlTower.Instance.NumFonts[2];
-		_tp.font = ControlTower.Instance.NumFonts[2];
+			text.font = ControlTower.Instance.NumFonts[(int)ControlTower.FontSize.kFontSS];
+		_hp.font = ControlTower.Instance.NumFonts[(int)ControlTower.FontSize.kFontSS];
+		_ap.font = ControlTower.Instance.NumFonts[(int)ControlTower.FontSize.kFontSS];
+		_tp.font = ControlTower.Instance.NumFonts[(int)ControlTower.FontSize.kFontSS];
 		// Hidden only after the fonts are applied. Show activates it again.
 		gameObject.SetActive(false);
 	}

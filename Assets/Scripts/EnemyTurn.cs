@@ -1165,7 +1165,6 @@ public class EnemyTurn : UnitTurn
     {
         Position pos = new Position(0, 0);
         Vector2 targetPos = new Vector2(_targetUnit.PosX, _targetUnit.PosY);
-        Vector2 tilePos = default(Vector2);
         float minDist = float.PositiveInfinity;
         for (int i = 0; i < _field.MapHeight; i++)
         {
@@ -1173,7 +1172,7 @@ public class EnemyTurn : UnitTurn
             {
                 if (_field.IsMovable(j, i))
                 {
-                    tilePos = new Vector2(j, i);
+                    Vector2 tilePos = new Vector2(j, i);
                     float dist = (tilePos - targetPos).sqrMagnitude;
                     if (dist < minDist)
                     {
